@@ -1,0 +1,106 @@
+using UnityEngine;
+using System;
+using System.Linq;
+
+/// <summary>
+/// Worlds and their star requirements, read from Resources/Worlds.txt, and the saved progress, read
+/// from PlayerPrefs: one key per world ("Stars" + index) holding the stars of each stage, -1 for a
+/// locked stage. Loaded on first use.
+/// </summary>
+public class StagesParser
+{
+    public static int currSetIndex = 0;
+    public static int currStageIndex = 0;
+    public static int currentMoney;
+    public static int totalSets;
+    public static int currentStars;
+    public static int totalStars;
+    public static int lastUnlockedWorldIndex = 0;
+    public static int starsGained;
+    public static int animate;
+    public static int numberGotKilled;
+    public static bool nemojDaAnimirasZvezdice;
+    public static bool isJustOpened;
+    public static bool saving;
+    public static bool NemaRequiredStars_VratiULevele;
+    public static bool[] unlockedWorlds;
+    public static int[] currWorldGridIndex;
+    public static StageSet[] SetsInGame;
+
+    static StagesParser()
+    {
+        string[] worlds = Resources.Load<TextAsset>("Worlds").text.Split('\n')
+            .Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")).ToArray();
+        totalSets = worlds.Length;
+        SetsInGame = new StageSet[totalSets];
+        unlockedWorlds = new bool[totalSets];
+        currWorldGridIndex = new int[totalSets];
+        for (int i = 0; i < totalSets; i++)
+        {
+            string[] parts = worlds[i].Split(' ');
+            SetsInGame[i] = new StageSet(int.Parse(parts[0]), int.Parse(parts[1]), PlayerPrefs.GetString("Stars" + i));
+        }
+        currentMoney = PlayerPrefs.GetInt("TotalMoney");
+        CountStars();
+        for (int i = 0, needed = 0; i < totalSets; needed += SetsInGame[i].StarRequirement, i++)
+        {
+            unlockedWorlds[i] = needed <= currentStars;
+            if (unlockedWorlds[i]) lastUnlockedWorldIndex = i;
+        }
+    }
+
+    /// <summary>Sums the collected and the possible stars over all worlds.</summary>
+    public static void CountStars()
+    {
+        currentStars = SetsInGame.Sum(s => s.CurrentStarsInStage);
+        totalStars = SetsInGame.Sum(s => s.TotalStarsInStage);
+    }
+
+    /// <summary>Stars needed to open world index: the requirements of the worlds before it.</summary>
+    public static int StarsToOpen(int index)
+    {
+        return SetsInGame.Take(index).Sum(s => s.StarRequirement);
+    }
+
+    public static void Save()
+    {
+        for (int i = 0; i < totalSets; i++)
+            PlayerPrefs.SetString("Stars" + i, string.Join(",", SetsInGame[i].starsPerStage));
+        PlayerPrefs.SetInt("TotalMoney", currentMoney);
+        PlayerPrefs.Save();
+    }
+}
+
+/// <summary>One world: the stars of each of its stages (-1 locked) and the stars it requires.</summary>
+public class StageSet
+{
+    public int[] starsPerStage;
+    public int StarRequirement;
+
+    public StageSet(int stages, int starRequirement, string saved)
+    {
+        StarRequirement = starRequirement;
+        starsPerStage = saved.Length > 0 ? Array.ConvertAll(saved.Split(','), int.Parse)
+            : Enumerable.Range(0, stages).Select(s => s == 0 ? 0 : -1).ToArray();
+    }
+
+    public int CurrentStarsInStage
+    {
+        get { return starsPerStage.Where(s => s > 0).Sum(); }
+    }
+
+    public int TotalStarsInStage
+    {
+        get { return starsPerStage.Length * 3; }
+    }
+
+    public int GetStarOnStage(int stage)
+    {
+        return starsPerStage[stage];
+    }
+
+    public bool IsLvlUnlocked(int stage)
+    {
+        return starsPerStage[stage] >= 0;
+    }
+}
