@@ -275,6 +275,7 @@ public static class Scenes
             }
         }
 
+        gm.AddComponent<SetRandomStarsManager>();
         Engine.Attach<Manage>(gm, m =>
         {
             m.goScreen = go;
@@ -282,7 +283,6 @@ public static class Scenes
             m.showPauseAnimation = new AnimationClip { name = "ShowPause" };
             m.dropPauseAnimation = new AnimationClip { name = "DropPause" };
         });
-        gm.AddComponent<SetRandomStarsManager>();
     }
 
     /// <summary>A 2D box in the level that the monkey runs into.</summary>
@@ -292,6 +292,13 @@ public static class Scenes
         go.transform.position = new Vector3(x, y, 0);
         go.AddComponent<Collider2D>();
         return go;
+    }
+
+    /// <summary>An object by its full path from a root, active or not.</summary>
+    public static GameObject Get(string path)
+    {
+        int slash = path.IndexOf('/');
+        return GameObject.Find(path.Substring(0, slash)).transform.Find(path.Substring(slash + 1)).gameObject;
     }
 
     /// <summary>The texts that the active objects show, with their paths.</summary>
