@@ -9,18 +9,24 @@ using UnityEngine.UI;
 
 public static class Scenes
 {
+    static (FieldInfo, object)[] statics;
     public const int Worlds = 3, Levels = 4, FirstLevel = 5;
     public static int LastScene => FirstLevel + 10 * StagesParser.totalSets;
 
     /// <summary>
-    /// Starts the game afresh in this process: the engine and the scripts' static state are reset,
+    /// Starts the game afresh in this process: the engine and the scripts' static state are reset
+    /// (to their values at the first start) and the progress is parsed again from the save,
     /// the scenes are registered and the objects kept across scenes are made.
     /// </summary>
     public static void Boot(bool freshSave)
     {
         Engine.Reset(freshSave);
-        foreach (Type type in typeof(Manage).Assembly.GetTypes().Where(t => t.TypeInitializer != null && !t.IsGenericTypeDefinition))
-            type.TypeInitializer.Invoke(null, null);
+        if (statics == null)
+            statics = typeof(Manage).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition)
+                .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                .Where(f => !f.IsLiteral && !f.IsInitOnly).Select(f => (f, f.GetValue(null))).ToArray();
+        foreach ((FieldInfo field, object value) in statics) field.SetValue(null, value);
+        StagesParser.Load();
         Engine.AddScene(1, "MainScreen", MainScreen);
         Engine.AddScene(2, "LoadingScene", () => { Camera(); Engine.Attach<Loading>(new GameObject("Loading")); });
         Engine.AddScene(Worlds, "Worlds", WorldScreen);

@@ -29,6 +29,12 @@ public class StagesParser
 
     static StagesParser()
     {
+        Load();
+    }
+
+    /// <summary>Parses the worlds and the saved progress (again, after a restart).</summary>
+    public static void Load()
+    {
         string[] worlds = Resources.Load<TextAsset>("Worlds").text.Split('\n')
             .Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")).ToArray();
         totalSets = worlds.Length;
