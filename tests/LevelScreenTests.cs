@@ -1,0 +1,116 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class LevelScreenTests : Play
+{
+    static GameObject Board(int level, string part = "") => Scenes.Get("Grid1/" + level + "/HolderLevelBoard" + part);
+
+    [Fact]
+    public void ShowsTheBoardsOfTheCurrentWorld()
+    {
+        Restart(0, "3,3,3,3,3,3,3,3,3,0", "2,0,-1,-1,-1,-1,-1,-1,-1,-1");
+        StagesParser.currSetIndex = 1;
+        Engine.Load(Scenes.Levels);
+        Engine.RunFrames(2);
+
+        Assert.True(Board(0, "/LevelsOpen").activeSelf);
+        Assert.False(Board(0, "/LevelClose").activeSelf);
+        Assert.Equal("2", Board(1, "/LevelsOpen/LevelsNumberTextUp").GetComponent<TextMesh>().text);
+        Assert.Equal(new[] { true, true, false }, new[] { 1, 2, 3 }.Select(s => Board(0, "/LevelsOpen/HolderStar" + s).activeSelf));
+        Assert.Equal(new[] { false, false, false }, new[] { 1, 2, 3 }.Select(s => Board(1, "/LevelsOpen/HolderStar" + s).activeSelf));
+        Assert.Single(new[] { 1, 2, 3, 4 }, l => Board(1, "/LevelsOpen/Leaf" + l).activeSelf);
+        Assert.True(Board(2, "/LevelClose").activeSelf);
+        Assert.False(Board(9, "/LevelsOpen").activeSelf);
+        Assert.True(Scenes.Get("World/WorldNumber2").activeSelf);
+        Assert.False(Scenes.Get("World/WorldNumber1").activeSelf);
+        Assert.Equal("2/30", Text("HolderTotalBar/TotalBar/TotalBarText"));
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
+    public void TapOnAnOpenLevelLoadsIt()
+    {
+        Restart(0, "3,0,-1,-1,-1,-1,-1,-1,-1,-1");
+        Engine.Load(Scenes.Levels);
+        Engine.RunFrames(2);
+
+        Tap("Grid1/1");
+        Assert.True(PlaySounds.Button_OpenLevel.isPlaying);
+        Engine.RunFrames(4);
+        Assert.Equal(2, Application.loadedLevel);
+        Assert.Equal(1, StagesParser.currStageIndex);
+    }
+
+    [Fact]
+    public void TapOnALockedLevelDoesNotLoad()
+    {
+        Engine.Load(Scenes.Levels);
+        Engine.RunFrames(2);
+
+        Engine.Click(Find("Grid1/3"));
+        Assert.True(PlaySounds.Button_LockedLevel_Click.isPlaying);
+        Engine.RunFrames(4);
+        Assert.Equal(Scenes.Levels, Application.loadedLevel);
+    }
+
+    [Fact]
+    public void WithNoLivesTheNoMoreLivesPopupOpensAndTheAdIsDropped()
+    {
+        Engine.Load(Scenes.Levels);
+        Engine.RunFrames(2);
+        LifeManager_new.lifeLeft = 0;
+
+        Tap("Grid1/0");
+        Engine.RunFrames(4);
+        Assert.Equal(Scenes.Levels, Application.loadedLevel);
+        Assert.True(Scenes.Get("LifeManager/LifeMenagerAnimationHolder/HolderNoMoreLives").activeSelf);
+        Assert.False(FacebookNativeAd.showLevels);
+        Assert.Equal("NativeAdsDeparting", Scenes.Get("Canvas/Levels/NativeAdHolder/AnimationHolder").GetComponent<Animator>().playing);
+    }
+
+    [Fact]
+    public void EscapeReturnsToTheWorlds()
+    {
+        Engine.Load(Scenes.Levels);
+        Engine.RunFrames(2);
+        Engine.TapKey(KeyCode.Escape);
+        Engine.RunFrames(1);
+        Assert.Equal(Scenes.Worlds, Application.loadedLevel);
+    }
+
+    [Theory]
+    [InlineData(false, new[] { false, true, true })]
+    [InlineData(true, new[] { false, false, false })]
+    public void NewStarsAnimateOnceComingBackFromALevel(bool suppressed, bool[] animated)
+    {
+        PlayerPrefs.SetInt("currStars", 1);
+        PlayerPrefs.SetInt("setIndex", 0);
+        StagesParser.animate = 1;
+        StagesParser.starsGained = 3;
+        StagesParser.currStageIndex = 0;
+        StagesParser.nemojDaAnimirasZvezdice = suppressed;
+        Engine.Load(Scenes.Levels);
+
+        Assert.Equal(animated, new[] { 1, 2, 3 }.Select(s => Board(0, "/LevelsOpen/HolderStar" + s).GetComponent<Animation>().IsPlaying("Star" + s + "Animation")));
+        Assert.Equal(-1, StagesParser.animate);
+        Assert.False(StagesParser.nemojDaAnimirasZvezdice);
+    }
+
+    [Fact]
+    public void LoadingStopsTheMusicAndLoadsTheStageAfterASecond()
+    {
+        StagesParser.currSetIndex = 1;
+        StagesParser.currStageIndex = 2;
+        PlaySounds.Play_BackgroundMusic_Menu();
+        PlaySounds.Play_BackgroundMusic_Gameplay();
+        Engine.Load(2);
+
+        Assert.False(PlaySounds.BackgroundMusic_Menu.isPlaying);
+        Assert.False(PlaySounds.BackgroundMusic_Gameplay.isPlaying);
+        Engine.RunSeconds(0.9f);
+        Assert.Equal(2, Application.loadedLevel);
+        Engine.RunSeconds(0.2f);
+        Assert.Equal(17, Application.loadedLevel);
+    }
+}
