@@ -215,8 +215,8 @@ public static class Scenes
 
         Transform failed = gui.Find("HolderFailed");
         failed.localPosition = new Vector3(0, 0, -5);
-        Button(failed, "FailedBoard/HoleButtonsMenu_Failed", -3, -3).transform.Find("Menu_Failed");
-        Button(failed, "FailedBoard/HoleButtonsRestart_Failed", 3, -3).transform.Find("Restart_Failed");
+        Clip(Button(failed, "FailedBoard/HoleButtonsMenu_Failed", -3, -3).transform.Find("Menu_Failed"), "ClickMenu");
+        Clip(Button(failed, "FailedBoard/HoleButtonsRestart_Failed", 3, -3).transform.Find("Restart_Failed"), "ClickRestart");
         failed.Find("FailedBoard/FailedLevelText");
 
         Transform win = gui.Find("HolderCompleted_Win");
@@ -229,6 +229,7 @@ public static class Scenes
             GameObject hole = Button(win, "BoardCompleted/HoleButtons" + b + "_Win", b == "Menu" ? -4 : b == "Next" ? 4 : 0, -3);
             hole.GetComponent<Collider>().enabled = false;
             hole.transform.Find(b + "_Win").GetComponent<SpriteRenderer>().color = new Color(0.5f, 0.5f, 0.5f);
+            Clip(hole.transform.Find(b + "_Win"), "Click" + b);
         }
         for (int s = 1; s <= 3; s++) win.Find("BoardCompleted/HolderStar" + s);
         win.Find("BoardCompleted/CompletedCoinsTextUp");
@@ -290,6 +291,9 @@ public static class Scenes
             m.dropPauseAnimation = new AnimationClip { name = "DropPause" };
         });
     }
+
+    /// <summary>The button's click animation lasts half a second.</summary>
+    static void Clip(Transform button, string clip) => button.GetComponent<Animation>()[clip].length = 0.5f;
 
     /// <summary>A 2D box in the level that the monkey runs into.</summary>
     public static GameObject Thing(string name, string tag, float x, float y)

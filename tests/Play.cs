@@ -5,8 +5,11 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public abstract class Play
+public abstract class Play : System.IDisposable
 {
+    /// <summary>No script may have raised an error or sent a message that nothing receives.</summary>
+    public virtual void Dispose() => Assert.Empty(Engine.Errors);
+
     protected Play()
     {
         PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "game-tests-prefs.txt");
@@ -34,6 +37,7 @@ public abstract class Play
     {
         StagesParser.currSetIndex = set;
         StagesParser.currStageIndex = stage;
+        Find("LifeManager").transform.parent = null; // as the menus do before they load a scene
         Engine.Load(Scenes.FirstLevel + set * 10 + stage);
         Engine.RunFrames(2);
         Tap("GO screen");
@@ -47,5 +51,46 @@ public abstract class Play
         Manage.coinsCollected = coins;
         Find("_GameManager").SendMessage("ShowWinScreen");
         Assert.True(Engine.RunUntil(() => Scenes.Get("_GameManager/_GUI/HolderCompleted_Win/BoardCompleted/HoleButtonsNext_Win").GetComponent<Collider>().enabled));
+    }
+}
+
+/// <summary>
+/// A listener on this machine that answers every request with 200, set as the HTTP proxy, so that
+/// the scripts' connection checks succeed without reaching out.
+/// </summary>
+public sealed class Web : System.IDisposable
+{
+    readonly System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+    readonly System.Net.IWebProxy before = System.Net.Http.HttpClient.DefaultProxy;
+
+    public Web()
+    {
+        listener.Start();
+        System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+        System.Threading.Tasks.Task.Run(Serve);
+    }
+
+    async System.Threading.Tasks.Task Serve()
+    {
+        try
+        {
+            while (true)
+            {
+                using (System.Net.Sockets.TcpClient client = await listener.AcceptTcpClientAsync())
+                {
+                    System.IO.Stream stream = client.GetStream();
+                    await stream.ReadAsync(new byte[4096], 0, 4096);
+                    byte[] answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 2\r\nConnection: close\r\n\r\nok");
+                    await stream.WriteAsync(answer, 0, answer.Length);
+                }
+            }
+        }
+        catch (System.Exception) { }
+    }
+
+    public void Dispose()
+    {
+        System.Net.Http.HttpClient.DefaultProxy = before;
+        listener.Stop();
     }
 }

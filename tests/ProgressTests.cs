@@ -64,7 +64,7 @@ public class ProgressTests : Play
         Assert.False(StagesParser.unlockedWorlds[1]);
         Assert.True(StagesParser.NemaRequiredStars_VratiULevele);
         Tap("HoleButtonsNext_Win");
-        Engine.RunFrames(3);
+        Engine.RunSeconds(1);
         Assert.Equal(Scenes.Worlds, Application.loadedLevel);
         Assert.Equal(0, StagesParser.currSetIndex);
     }
