@@ -33,10 +33,10 @@ public class ShopManager : MonoBehaviour
         }
     }
 
-    /// <summary>Puts the shop in front of the camera, scaled to the camera's size.</summary>
+    /// <summary>Puts the shop before the menus' boards, scaled to the camera's size.</summary>
     public static void RescaleShop()
     {
-        instance.transform.position = Camera.main.transform.position + Vector3.forward * 2f;
+        instance.transform.position = Camera.main.transform.position - Vector3.forward * 2f;
         instance.transform.localScale = Vector3.one * (Camera.main.orthographicSize / 5f);
     }
 
