@@ -297,6 +297,9 @@ public class LifeManager_new : MonoBehaviour {
 
 		zivotiText2.text = zivotiText.text = lifeLeft.ToString();
 
+		// A page visit left pending when the game was closed is still rewarded on the next leave.
+		otisaoDaLajkuje = PlayerPrefs.HasKey("otisaoDaLajkuje");
+
 		// From here on OnApplicationPause may save and restore state.
 		startFirst = true;
 	}
@@ -479,13 +482,13 @@ public class LifeManager_new : MonoBehaviour {
 					startCount = PlayerPrefs.GetFloat("count");
 					
 					// If the time away exceeded what was left on the saved countdown, that
-					// countdown finished too. This gives one extra life, and the remainder carries
-					// into the new timer. For example, count 200 and total 350 give time+1 and
-					// startCount = 600 + (200 - 350) = 450.
+					// countdown finished too: one life, plus one for each whole trajanjeZivota after
+					// it, and the remainder carries into the new timer. For example, count 200 and
+					// total 1300 give 2 lives and startCount = 600 - (1300 - 200) % 600 = 100.
 					if(PlayerPrefs.GetFloat("count")<total)
 					{
-						time++;
-						startCount = trajanjeZivota + (startCount - total);
+						time = 1 + (int)((total - startCount)/(trajanjeZivota));
+						startCount = trajanjeZivota - (total - startCount) % trajanjeZivota;
 						// total is zeroed so the subtraction below does not take the away time off
 						// a second time.
 						total = 0;

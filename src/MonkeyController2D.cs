@@ -110,16 +110,10 @@ public class MonkeyController2D : MonoBehaviour
                 gameManager.SendMessage("CoinAdded");
                 break;
             case "Magnet":
-                col.gameObject.SetActive(false);
-                gameManager.SendMessage("ApplyPowerUp", 1);
-                break;
             case "DoubleCoins":
-                col.gameObject.SetActive(false);
-                gameManager.SendMessage("ApplyPowerUp", 2);
-                break;
             case "ShieldPowerUp":
                 col.gameObject.SetActive(false);
-                gameManager.SendMessage("ApplyPowerUp", 3);
+                gameManager.SendMessage("ApplyPowerUp", col.tag == "Magnet" ? 1 : col.tag == "DoubleCoins" ? 2 : 3);
                 break;
             case "Enemy":
                 if (manage.PowerUp_shield)

@@ -71,12 +71,12 @@ public class LivesTests : Play
         Assert.True(Called("SendNotification", ((19 - 4) * 600 + 200).ToString(), "Your lives are ready! Come back and play!", 11223311));
         Assert.True(Called("SendNotification", "86400", "Bobo is waiting for new adventures!", 11223312));
 
-        DateTime left = DateTime.Now.AddSeconds(-300);
+        DateTime left = DateTime.Now.AddSeconds(-1500);
         PlayerPrefs.SetInt("yearM", left.Year); PlayerPrefs.SetInt("monthM", left.Month); PlayerPrefs.SetInt("dayM", left.Day);
         PlayerPrefs.SetInt("hoursM", left.Hour); PlayerPrefs.SetInt("minutesM", left.Minute); PlayerPrefs.SetInt("secondsM", left.Second);
         Engine.SendPause(false);
         Engine.RunFrames(2);
-        Assert.Equal(5, LifeManager_new.lifeLeft);
+        Assert.Equal(7, LifeManager_new.lifeLeft);
         Assert.Matches("08:(19|20)", Clock);
         Assert.True(Called("CancelNotification", 11223313));
 
@@ -240,11 +240,18 @@ public class LivesTests : Play
         PlayerPrefs.SetInt("otisaoDaLajkuje", 1000);
         PlayerPrefs.SetString("stranica", "Zenvirix");
         PlayerPrefs.SetString("IDstranice", "100000000000002");
-        Restart();
+        Restart(coins: 50);
         Engine.Load(Scenes.Worlds);
         Assert.Equal("FreeCoins", LifeManager_new.lokacijaProvere);
         Assert.Equal("Zenvirix", LifeManager_new.stranica);
         Assert.Equal("100000000000002", LifeManager_new.IDstranice);
+
+        Engine.SendPause(true);
+        Engine.SendPause(false);
+        Engine.RunSeconds(2);
+        Assert.Equal(1050, StagesParser.currentMoney);
+        Assert.Equal("1050", Text("TotalCoinsText_Main"));
+        Assert.Equal(1, PlayerPrefs.GetInt("LikeZenvirix"));
     }
 
     [Theory]
