@@ -18,7 +18,7 @@ namespace UnityEngine
             get
             {
                 GameObject go = Engine.AllObjects().FirstOrDefault(g => g.tag == "MainCamera" && g.activeInHierarchy)
-                    ?? Engine.Make("Main Camera", new Vector3(0, 0, -10));
+                    ?? GameObject.Find("Main Camera");
                 go.tag = "MainCamera";
                 return go.GetComponent<Camera>();
             }

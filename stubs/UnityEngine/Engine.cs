@@ -87,13 +87,6 @@ namespace UnityEngine
         public static T Attach<T>(GameObject go, Action<T> init = null) where T : Component =>
             (T)AddComponent(go, typeof(T), c => init?.Invoke((T)c));
 
-        public static GameObject Make(string path, Vector3 position)
-        {
-            GameObject go = GameObject.Find(path);
-            go.transform.position = position;
-            return go;
-        }
-
         internal static void Register(GameObject go) => objects.Add(go);
         internal static IEnumerable<GameObject> AllObjects() => objects.Where(g => g).ToList();
 
