@@ -55,21 +55,24 @@ public class WorldScreenTests : Play
     [Fact]
     public void SwipeMovesTheWorldsAndIsIgnoredWhileLocked()
     {
+        StagesParser.currSetIndex = 1;
         Engine.Load(Scenes.Worlds);
         Engine.RunFrames(3);
         SwipeControl swipe = Find("WorldManager").GetComponent<SwipeControl>();
+        Assert.Equal(1, swipe.currentValue);
+        Assert.Equal(0f, Find("1").transform.position.x, 1);
 
         SwipeControl.lockControls = true;
         Engine.Click(new Vector3(1500, 500), new Vector3(500, 500));
-        Assert.Equal(0, swipe.currentValue);
+        Assert.Equal(1, swipe.currentValue);
 
         SwipeControl.lockControls = false;
         Engine.Click(new Vector3(1500, 500), new Vector3(500, 500));
-        Assert.Equal(2, swipe.currentValue);
+        Assert.Equal(3, swipe.currentValue);
         Engine.RunSeconds(2);
-        Assert.Equal(2f, swipe.smoothValue, 2);
-        Assert.Equal(-7f, Find("0").transform.position.x, 1);
-        Assert.Equal(0f, Find("2").transform.position.x, 1);
+        Assert.Equal(3f, swipe.smoothValue, 2);
+        Assert.Equal(-10.5f, Find("0").transform.position.x, 1);
+        Assert.Equal(0f, Find("3").transform.position.x, 1);
     }
 
     [Fact]
