@@ -9,11 +9,11 @@ public class CoinMagnet : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Coins tagged Novcic that enter this trigger are only deactivated, not destroyed.
+	/// Coins tagged Novcic that enter this trigger are taken as if the monkey ran into them.
 	/// </summary>
 	void OnTriggerEnter2D(Collider2D col) {
 		if (col.tag == "Novcic") {
-			col.gameObject.SetActive (false);
+			transform.parent.SendMessage ("OnTriggerEnter2D", col);
 		}
 
 	}

@@ -417,7 +417,7 @@ public class Manage : MonoBehaviour
 						}
 					}
                 }
-                else if (releasedItem == "Pause")
+                else if (releasedItem == "Pause" && pauseEnabled)
                 {
                     if (PlaySounds.soundOn)
                     {
@@ -949,9 +949,9 @@ public class Manage : MonoBehaviour
 
         while (Time.timeScale == 0f)
         {
-            // The life timer only counts while fewer than 10 lives are held. At 10 the clock text
-            // is left as it was.
-            if (LifeManager_new.lifeLeft < 10)
+            // The life timer only counts while fewer than startLives lives are held. At startLives
+            // the clock text is left as it was.
+            if (LifeManager_new.lifeLeft < LifeManager_new.startLives)
             {
                 LifeManager_new.startCount--;
 
@@ -1350,7 +1350,7 @@ public class Manage : MonoBehaviour
     /// Returns the name of the nearest 3D collider under the screen point, or an empty string when
     /// nothing is hit. 2D colliders are not detected.
     /// </summary>
-    string RaycastFunction(Vector3 vector)
+    public string RaycastFunction(Vector3 vector)
     {
         Ray ray = Camera.main.ScreenPointToRay(vector);
         RaycastHit hit;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The running monkey (tagged "Monkey", with a Rigidbody2D and a 2D box). It runs right while its
-/// state is running, jumps on a tap or Space (a second jump in the air only with DupliSkok), hangs
+/// state is running, jumps on a tap off the buttons or Space (a second jump only with DupliSkok), hangs
 /// on a liana until OtkaciMajmuna, and reports what it touches to _GameManager.
 /// </summary>
 public class MonkeyController2D : MonoBehaviour
@@ -42,7 +42,8 @@ public class MonkeyController2D : MonoBehaviour
         if (state != State.running || Time.timeScale == 0 || lijana)
             return;
 
-        if (Input.GetMouseButtonDown(0) || Input.GetKeyDown(KeyCode.Space))
+        // A press on a button (Pause, the coins bar) is the button's, not a jump.
+        if ((Input.GetMouseButtonDown(0) && manage.RaycastFunction(Input.mousePosition) == string.Empty) || Input.GetKeyDown(KeyCode.Space))
         {
             if (grounded)
             {

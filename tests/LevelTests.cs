@@ -77,15 +77,18 @@ public class LevelTests : Play
     }
 
     [Fact]
-    public void MagnetHidesCoinsThatEnterIt()
+    public void MagnetTakesAndCountsCoinsThatEnterIt()
     {
         StartLevel(0, 1);
         Find("_GameManager").SendMessage("ApplyPowerUp", 1);
         GameObject high = Scenes.Thing("Novcic", "Novcic", 30, 3);
-        int before = Manage.coinsCollected;
         Engine.RunSeconds(3);
         Assert.False(high.activeSelf);
-        Assert.True(Manage.coinsCollected < 90 && Manage.coinsCollected >= before);
+        int taken = 91 - Object.FindObjectsOfType<Collider2D>().Count(c => c.tag == "Novcic");
+        Assert.True(taken > 50);
+        Assert.Equal(taken, Manage.coinsCollected);
+        Assert.Equal(taken, StagesParser.currentMoney);
+        Assert.Equal(taken.ToString(), Gui("CoinsGamePlayText").GetComponent<TextMesh>().text);
     }
 
     [Fact]
@@ -129,16 +132,17 @@ public class LevelTests : Play
     public void PauseStopsTimeAndTheLivesClockRunsInRealTime()
     {
         StartLevel(0, 1);
-        LifeManager_new.lifeLeft = 5;
+        LifeManager_new.lifeLeft = 19;
         Engine.RunFrames(3);
         Tap("Pause");
         Assert.Equal(0f, Time.timeScale);
+        Assert.True(Monkey.GetComponent<Rigidbody2D>().velocity.y < 1); // the tap was the button's, not a jump
         Assert.True(Gui("HolderPauseScreen").activeSelf);
         Assert.True(FacebookNativeAd.showPause);
         float x = Monkey.transform.position.x;
 
         LifeManager_new.startCount = 1;
-        Assert.True(Engine.RunUntil(() => LifeManager_new.lifeLeft == 6, 300, realTime: true));
+        Assert.True(Engine.RunUntil(() => LifeManager_new.lifeLeft == 20, 300, realTime: true));
         Assert.Equal(x, Monkey.transform.position.x);
 
         Tap("Pause");
@@ -155,6 +159,22 @@ public class LevelTests : Play
         Engine.SendPause(true);
         Assert.Equal(0f, Time.timeScale);
         Assert.True(Gui("HolderPauseScreen").activeSelf);
+    }
+
+    [Fact]
+    public void PauseTapDoesNothingWhilePausingIsOff()
+    {
+        StagesParser.currStageIndex = 1;
+        Engine.Load(Scenes.FirstLevel + 1);
+        Tap("Pause");
+        Assert.False(Gui("HolderPauseScreen").activeSelf);
+
+        StartLevel(0, 1);
+        Find("_GameManager").SendMessage("showFailedScreen");
+        float timeScale = Time.timeScale;
+        Tap("Pause");
+        Assert.False(Gui("HolderPauseScreen").activeSelf);
+        Assert.Equal(timeScale, Time.timeScale);
     }
 
     [Fact]
