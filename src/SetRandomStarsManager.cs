@@ -25,10 +25,14 @@ public class SetRandomStarsManager : MonoBehaviour
             stars[stage] = manage.starsGained;
             StagesParser.starsGained = manage.starsGained;
             StagesParser.animate = 1;
+            // A flag left by an earlier failed run must not swallow these new stars.
+            StagesParser.nemojDaAnimirasZvezdice = false;
         }
         else
         {
             stars[stage] = before;
+            // No better result: nothing is left to animate from an earlier win.
+            StagesParser.animate = 0;
         }
 
         if (stage + 1 < stars.Length && stars[stage + 1] < 0)

@@ -98,6 +98,30 @@ public class LevelScreenTests : Play
     }
 
     [Fact]
+    public void OnlyTheStarsOfTheLastWinAnimateAfterItsMenu()
+    {
+        bool[] ShinesAfterMenu(string menu, int board)
+        {
+            Tap(menu);
+            Assert.True(Engine.RunUntil(() => Application.loadedLevel == Scenes.Levels, 100));
+            return new[] { 1, 2, 3 }.Select(s => Board(board, "/LevelsOpen/HolderStar" + s + "/HolderShine/" + (s == 3 ? "Shine3" : "Shine")).GetComponent<Renderer>().enabled).ToArray();
+        }
+        Restart(0, "3,2,1,0,0,-1,-1,-1,-1,-1");
+        StartLevel(0, 1);
+        Win(85);
+        StartLevel(0, 2);
+        Win(0);
+        Assert.Equal(new[] { false, false, false }, ShinesAfterMenu("HoleButtonsMenu_Win", 2));
+
+        StartLevel(0, 4);
+        Find("_GameManager").SendMessage("showFailedScreen");
+        ShinesAfterMenu("HoleButtonsMenu_Failed", 4);
+        StartLevel(0, 4);
+        Win(65);
+        Assert.Equal(new[] { true, true, false }, ShinesAfterMenu("HoleButtonsMenu_Win", 4));
+    }
+
+    [Fact]
     public void LoadingStopsTheMusicAndLoadsTheStageAfterASecond()
     {
         StagesParser.currSetIndex = 1;
