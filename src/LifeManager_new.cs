@@ -297,8 +297,14 @@ public class LifeManager_new : MonoBehaviour {
 
 		zivotiText2.text = zivotiText.text = lifeLeft.ToString();
 
-		// A page visit left pending when the game was closed is still rewarded on the next leave.
+		// A page visit left pending when the game was closed is still rewarded on the next leave,
+		// to its page and place, as WorldManager restores them.
 		otisaoDaLajkuje = PlayerPrefs.HasKey("otisaoDaLajkuje");
+		if(otisaoDaLajkuje)
+		{
+			lokacijaProvere = "FreeCoins";
+			stranica = PlayerPrefs.GetString("stranica");
+		}
 
 		// From here on OnApplicationPause may save and restore state.
 		startFirst = true;

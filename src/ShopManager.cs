@@ -105,6 +105,11 @@ public class ShopManager : MonoBehaviour
         if (!otvorenShop)
             return;
 
+        if (Input.GetKeyUp(KeyCode.Escape))
+        {
+            StartCoroutine(CloseCards());
+        }
+
         RaycastHit hit;
         string item = Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit) ? hit.collider.name : string.Empty;
         if (Input.GetMouseButtonDown(0))
@@ -126,12 +131,24 @@ public class ShopManager : MonoBehaviour
             }
             if (item == "Close" + shopCard.name || item == "Close" + freeCoinsCard.name)
             {
-                if (PlaySounds.soundOn)
-                    PlaySounds.Play_Button_GoBack();
-                otvorenShop = false;
-                shopCard.SetActive(false);
-                freeCoinsCard.SetActive(false);
+                StartCoroutine(CloseCards());
             }
         }
+    }
+
+    /// <summary>
+    /// The cards go away at the end of the frame, so the tap or Escape that closes them does not
+    /// reach what lies under them.
+    /// </summary>
+    IEnumerator CloseCards()
+    {
+        if (PlaySounds.soundOn)
+        {
+            PlaySounds.Play_Button_GoBack();
+        }
+        yield return new WaitForEndOfFrame();
+        otvorenShop = false;
+        shopCard.SetActive(false);
+        freeCoinsCard.SetActive(false);
     }
 }

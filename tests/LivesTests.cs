@@ -170,7 +170,7 @@ public class LivesTests : Play
     }
 
     [Fact]
-    public void CoinsBarOpensTheFreeCoinsCardAndItsCloseButtonClosesIt()
+    public void CoinsBarOpensTheFreeCoinsCardAndEscapeOrItsCloseButtonClosesIt()
     {
         StagesParser.currentMoney = 55;
         Engine.Load(Scenes.Levels);
@@ -181,7 +181,11 @@ public class LivesTests : Play
         Assert.False(FacebookNativeAd.showLevels);
 
         Engine.TapKey(KeyCode.Escape);
+        Assert.False(ShopManager.otvorenShop);
+        Assert.False(Scenes.Get("Shop/FreeCoinsCard").activeSelf);
+        Engine.RunFrames(2);
         Assert.Equal(Scenes.Levels, Application.loadedLevel);
+        Tap("HolderButtonBack/CoinsBar");
         Tap("CloseFreeCoinsCard");
         Assert.False(ShopManager.otvorenShop);
         Assert.False(Scenes.Get("Shop/FreeCoinsCard").activeSelf);
@@ -191,6 +195,19 @@ public class LivesTests : Play
         Assert.True(Scenes.Get("Shop/ShopCard").activeSelf);
         Tap("CloseShopCard");
         Assert.False(ShopManager.otvorenShop);
+    }
+
+    [Fact]
+    public void TheTapThatClosesTheCardDoesNotOpenTheLevelUnderIt()
+    {
+        Restart(0, "3,3,3,0,-1,-1,-1,-1,-1,-1");
+        Engine.Load(Scenes.Levels);
+        Engine.RunFrames(2);
+        Tap("HolderButtonBack/CoinsBar");
+        Tap("CloseFreeCoinsCard");
+        Assert.False(ShopManager.otvorenShop);
+        Engine.RunSeconds(1);
+        Assert.Equal(Scenes.Levels, Application.loadedLevel);
     }
 
     [Fact]
@@ -235,16 +252,12 @@ public class LivesTests : Play
     }
 
     [Fact]
-    public void WorldScreenPicksUpAPageVisitPendingFromBeforeARestart()
+    public void APageVisitPendingFromBeforeARestartIsPaidToItsPage()
     {
         PlayerPrefs.SetInt("otisaoDaLajkuje", 1000);
         PlayerPrefs.SetString("stranica", "Zenvirix");
-        PlayerPrefs.SetString("IDstranice", "100000000000002");
         Restart(coins: 50);
-        Engine.Load(Scenes.Worlds);
-        Assert.Equal("FreeCoins", LifeManager_new.lokacijaProvere);
-        Assert.Equal("Zenvirix", LifeManager_new.stranica);
-        Assert.Equal("100000000000002", LifeManager_new.IDstranice);
+        Engine.Load(Scenes.Levels);
 
         Engine.SendPause(true);
         Engine.SendPause(false);
@@ -252,6 +265,8 @@ public class LivesTests : Play
         Assert.Equal(1050, StagesParser.currentMoney);
         Assert.Equal("1050", Text("TotalCoinsText_Main"));
         Assert.Equal(1, PlayerPrefs.GetInt("LikeZenvirix"));
+        Assert.False(PlayerPrefs.HasKey("Like"));
+        Assert.False(Scenes.Get("Shop/FreeCoinsCard/LikeZenvirix_card").GetComponent<Collider>().enabled);
     }
 
     [Theory]
