@@ -29,9 +29,12 @@ public class HUDFPS : MonoBehaviour
     void Update()
     {
         timeleft -= Time.deltaTime;
-        // timeScale/deltaTime is this frame's rate. At timeScale 0 it adds nothing, so the readout
-        // shows 0.
-        accum += Time.timeScale / Time.deltaTime;
+        // timeScale/deltaTime is this frame's rate. At timeScale 0 (deltaTime 0 too) it adds
+        // nothing, so a paused frame counts as 0.
+        if (Time.timeScale > 0)
+        {
+            accum += Time.timeScale / Time.deltaTime;
+        }
         ++frames;
 
         // Interval ended - update GUI text and start new interval

@@ -27,6 +27,17 @@ public class SmallScriptTests : Play
     }
 
     [Fact]
+    public void FpsReadoutAfterAPauseIsANumber()
+    {
+        GUIText gui = Engine.Attach<HUDFPS>(new GameObject("FPS")).GetComponent<GUIText>();
+        Time.timeScale = 0;
+        Engine.RunFrames(5);
+        Time.timeScale = 1;
+        Engine.RunSeconds(0.6f);
+        Assert.Matches(@"^\d+\.\d\d FPS$", gui.text);
+    }
+
+    [Fact]
     public void ReleasingQFadesTheTextOver200Frames()
     {
         GameObject text = new GameObject("Text");
