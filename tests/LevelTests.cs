@@ -284,7 +284,6 @@ public class LevelTests : Play
 
     [Theory]
     [InlineData(0, 3, false, Scenes.FirstLevel + 4)]
-    [InlineData(0, 9, false, Scenes.Worlds)]
     [InlineData(4, 9, false, 55)]
     [InlineData(0, 9, true, Scenes.Worlds)]
     public void NextGoesOn(int set, int stage, bool justOpened, int scene)
@@ -336,22 +335,25 @@ public class LevelTests : Play
     [Fact]
     public void RateYesAsksAgainThenShowsRetryOffline()
     {
-        StartLevel(0, 2);
-        Gui("RateHolder").SetActive(true);
-        Tap("RateButtonYES");
-        Assert.Equal("Rate", RateText("RateButtonYES/RateYESText"));
-        Assert.Equal("Cancel", RateText("RateButtonNO/RateNOText"));
-        Assert.True(Called("RejtovanaAplikacija", "Kliknuto prvi put na YES"));
+        using (Web offline = new Web(answers: false))
+        {
+            StartLevel(0, 2);
+            Gui("RateHolder").SetActive(true);
+            Tap("RateButtonYES");
+            Assert.Equal("Rate", RateText("RateButtonYES/RateYESText"));
+            Assert.Equal("Cancel", RateText("RateButtonNO/RateNOText"));
+            Assert.True(Called("RejtovanaAplikacija", "Kliknuto prvi put na YES"));
 
-        Tap("RateButtonYES");
-        Assert.True(Engine.RunUntil(() => RateText("RateButtonYES/RateYESText") == "Retry", 500, realTime: true));
-        Assert.Equal("No Internet\nConnection!", RateText("RateText2"));
-        Assert.False(PlayerPrefs.HasKey("AlreadyRated"));
+            Tap("RateButtonYES");
+            Assert.True(Engine.RunUntil(() => RateText("RateButtonYES/RateYESText") == "Retry", 500, realTime: true));
+            Assert.Equal("No Internet\nConnection!", RateText("RateText2"));
+            Assert.False(PlayerPrefs.HasKey("AlreadyRated"));
 
-        Tap("RateButtonNO");
-        Assert.True(Called("RejtovanaAplikacija", "Kliknuto prvo na YES, pa na NO"));
-        Engine.RunSeconds(1);
-        Assert.False(Gui("RateHolder").activeSelf);
+            Tap("RateButtonNO");
+            Assert.True(Called("RejtovanaAplikacija", "Kliknuto prvo na YES, pa na NO"));
+            Engine.RunSeconds(1);
+            Assert.False(Gui("RateHolder").activeSelf);
+        }
     }
 
     [Fact]

@@ -56,18 +56,22 @@ public abstract class Play : System.IDisposable
 
 /// <summary>
 /// A listener on this machine that answers every request with 200, set as the HTTP proxy, so that
-/// the scripts' connection checks succeed without reaching out.
+/// the scripts' connection checks succeed without reaching out; with answers false its port
+/// refuses, so that they fail.
 /// </summary>
 public sealed class Web : System.IDisposable
 {
     readonly System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
     readonly System.Net.IWebProxy before = System.Net.Http.HttpClient.DefaultProxy;
 
-    public Web()
+    public Web(bool answers = true)
     {
         listener.Start();
         System.Net.Http.HttpClient.DefaultProxy = new System.Net.WebProxy("http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
-        System.Threading.Tasks.Task.Run(Serve);
+        if (answers)
+            System.Threading.Tasks.Task.Run(Serve);
+        else
+            listener.Stop();
     }
 
     async System.Threading.Tasks.Task Serve()
