@@ -1,5 +1,5 @@
 // Stand-in for the game's mail server: a small SMTP server on this machine (EHLO, STARTTLS, MAIL,
-// RCPT, DATA, RSET, NOOP, QUIT) that keeps each message it receives. It serves TLS with a certificate
+// RCPT, DATA, QUIT) that keeps each message it receives. It serves TLS with a certificate
 // for mail.example that it makes when it starts.
 using System;
 using System.Collections.Generic;
@@ -63,7 +63,7 @@ public sealed class SmtpServer : IDisposable
             for (string line; (line = await reader.ReadLineAsync()) != null;)
             {
                 string verb = line.Split(' ')[0].ToUpperInvariant();
-                if (verb == "EHLO" || verb == "HELO")
+                if (verb == "EHLO")
                     await Write(stream, secure ? "250 mail.example" : "250-mail.example\r\n250 STARTTLS");
                 else if (verb == "STARTTLS" && !secure)
                 {
@@ -100,7 +100,7 @@ public sealed class SmtpServer : IDisposable
                     return;
                 }
                 else
-                    await Write(stream, verb == "RSET" || verb == "NOOP" ? "250 OK" : "502 Command not implemented");
+                    await Write(stream, "502 Command not implemented");
             }
         }
     }

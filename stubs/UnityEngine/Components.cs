@@ -62,7 +62,6 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Color color = Color.white;
-        public Sprite sprite;
     }
 
     public class Sprite : Object { }
@@ -89,8 +88,7 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
+        public void Play() { }
     }
 
     /// <summary>No sound is made: a source plays from Play until Stop.</summary>
@@ -106,9 +104,8 @@ namespace UnityEngine
     public class AnimationState
     {
         public int layer;
-        public float length, time, speed = 1;
+        public float length, time;
         internal bool playing;
-        public float normalizedTime { get => length > 0 ? time / length : 1; set => time = value * length; }
     }
 
     /// <summary>Clips are blank: a played clip ends after a frame unless its state has a length.</summary>
@@ -139,7 +136,7 @@ namespace UnityEngine
         {
             foreach (AnimationState s in states.Values.Where(s => s.playing))
             {
-                s.time += dt * s.speed;
+                s.time += dt;
                 if (s.time >= s.length) s.playing = false;
             }
         }
@@ -195,7 +192,7 @@ namespace UnityEngine
                 if (near <= far && near < best)
                 {
                     best = near;
-                    hit = new RaycastHit { collider = c, distance = near };
+                    hit = new RaycastHit { collider = c };
                 }
             }
             return hit.collider != null;
@@ -205,13 +202,11 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public Vector2 size = new Vector2(1, 1);
-        public bool isTrigger = true;
     }
 
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public float gravityScale = 1, mass = 1;
         internal Vector2 force;
         public void AddForce(Vector2 f) => force += f;
     }
@@ -226,7 +221,7 @@ namespace UnityEngine
             List<GameObject> live = Engine.AllObjects().Where(g => g.activeInHierarchy).ToList();
             foreach (Rigidbody2D b in live.SelectMany(g => g.components).OfType<Rigidbody2D>().ToList())
             {
-                b.velocity += (new Vector2(0, -9.81f * b.gravityScale) + b.force * (1 / b.mass)) * dt;
+                b.velocity += (new Vector2(0, -9.81f) + b.force) * dt;
                 b.force = new Vector2(0, 0);
                 b.transform.position += (Vector3)(b.velocity * dt);
             }

@@ -56,10 +56,7 @@ namespace UnityEngine
         public void Reset() { }
     }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone => true;
-    }
+    public class AsyncOperation : YieldInstruction { }
 
     public static class Engine
     {
@@ -151,17 +148,6 @@ namespace UnityEngine
             }
             Stop(r => all.Contains(r.owner));
             invokes.RemoveAll(i => all.Contains(i.owner));
-        }
-
-        internal static void DestroyComponent(Component c)
-        {
-            if (c is MonoBehaviour mb && mb.awoken)
-            {
-                if (mb.enabled && mb.gameObject.activeInHierarchy) Call(mb, "OnDisable");
-                Call(mb, "OnDestroy");
-                Stop(r => r.owner == mb);
-            }
-            c.destroyed = true;
         }
 
         internal static MethodInfo FindMethod(Type type, string name)
@@ -314,7 +300,7 @@ namespace UnityEngine
             Application.loadedLevelName = scenes.TryGetValue(index, out var s) ? s.name : index.ToString();
             Debug.Log("[engine] scene " + index + " " + Application.loadedLevelName);
             s.build?.Invoke();
-            SceneManager.Loaded(new Scene { name = Application.loadedLevelName, buildIndex = index });
+            SceneManager.Loaded(new Scene());
         }
 
         /// <summary>Loads a scene now, as the player's first scene.</summary>

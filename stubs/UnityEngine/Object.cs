@@ -28,13 +28,6 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name;
 
-        public static void Destroy(Object obj)
-        {
-            if (obj is GameObject go) Engine.DestroyObject(go);
-            else if (obj is Component c) Engine.DestroyComponent(c);
-            else if (obj) obj.destroyed = true;
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -66,7 +59,6 @@ namespace UnityEngine
         bool active = true;
 
         public string tag = "Untagged";
-        public int layer;
         public Transform transform { get; }
 
         public GameObject() : this("New Game Object") { }
@@ -80,7 +72,6 @@ namespace UnityEngine
             Engine.Register(this);
         }
 
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -203,10 +194,6 @@ namespace UnityEngine
 
         public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
         public Transform root => parentTransform == null ? this : parentTransform.root;
-        public int childCount => children.Count(c => c);
-
-        public void SetParent(Transform p) => parent = p;
-
         public Transform GetChild(int index)
         {
             List<Transform> live = children.Where(c => c).ToList();

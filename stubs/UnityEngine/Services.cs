@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None, Space, Escape, Q, Return, Backspace }
+    public enum KeyCode { None, Space, Escape, Q }
 
     public struct Touch
     {
@@ -90,7 +90,6 @@ namespace UnityEngine
         public static string loadedLevelName { get; internal set; } = string.Empty;
         /// <summary>Every address the scripts opened, in order.</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
-        public static bool QuitRequested { get; private set; }
 
         public static void LoadLevel(int index) => Engine.RequestScene(index);
         public static void LoadLevel(string name) => Engine.RequestScene(Engine.SceneIndex(name));
@@ -107,14 +106,13 @@ namespace UnityEngine
             Debug.Log("[engine] open " + url);
         }
 
-        public static void Quit() => QuitRequested = true;
+        public static void Quit() => Debug.Log("[engine] quit");
 
         internal static void Reset()
         {
             loadedLevel = -1;
             loadedLevelName = string.Empty;
             OpenedUrls.Clear();
-            QuitRequested = false;
         }
     }
 
@@ -171,7 +169,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) => Values.Remove(key);
-        public static void DeleteAll() => Values.Clear();
 
         public static void Save() => File.WriteAllLines(FilePath, Values.Select(p =>
             (p.Value is int ? "i" : p.Value is float ? "f" : "s") + "\t" + Uri.EscapeDataString(p.Key) + "\t"
@@ -234,22 +231,16 @@ namespace UnityEngine
             request = new HttpClient { Timeout = TimeSpan.FromSeconds(10) }.GetStringAsync(url);
         }
 
-        public bool isDone => request.IsCompleted;
         public string error => request.IsFaulted ? request.Exception.GetBaseException().Message : request.IsCanceled ? "timed out" : null;
-        public string text => request.IsCompletedSuccessfully ? request.Result : string.Empty;
-        public override bool keepWaiting => !isDone;
+        public override bool keepWaiting => !request.IsCompleted;
     }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name;
-        public int buildIndex;
-    }
+    public struct Scene { }
 
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public static class SceneManager
     {
