@@ -1350,7 +1350,7 @@ public class Manage : MonoBehaviour
     /// Returns the name of the nearest 3D collider under the screen point, or an empty string when
     /// nothing is hit. 2D colliders are not detected.
     /// </summary>
-    public string RaycastFunction(Vector3 vector)
+    public static string RaycastFunction(Vector3 vector)
     {
         Ray ray = Camera.main.ScreenPointToRay(vector);
         RaycastHit hit;

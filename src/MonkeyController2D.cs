@@ -40,10 +40,12 @@ public class MonkeyController2D : MonoBehaviour
     void Update()
     {
         if (state != State.running || Time.timeScale == 0 || lijana)
+        {
             return;
+        }
 
         // A press on a button (Pause, the coins bar) is the button's, not a jump.
-        if ((Input.GetMouseButtonDown(0) && manage.RaycastFunction(Input.mousePosition) == string.Empty) || Input.GetKeyDown(KeyCode.Space))
+        if ((Input.GetMouseButtonDown(0) && Manage.RaycastFunction(Input.mousePosition) == string.Empty) || Input.GetKeyDown(KeyCode.Space))
         {
             if (grounded)
             {
@@ -89,7 +91,9 @@ public class MonkeyController2D : MonoBehaviour
         transform.position += Vector3.up * 0.01f;
     }
 
-    /// <summary>Lets go of the liana and runs on, with a jump.</summary>
+    /// <summary>
+    /// Lets go of the liana and runs on, with a jump.
+    /// </summary>
     public void OtkaciMajmuna()
     {
         lijana = false;
@@ -101,7 +105,9 @@ public class MonkeyController2D : MonoBehaviour
     void OnTriggerEnter2D(Collider2D col)
     {
         if (state != State.running)
+        {
             return;
+        }
 
         switch (col.tag)
         {
@@ -111,10 +117,16 @@ public class MonkeyController2D : MonoBehaviour
                 gameManager.SendMessage("CoinAdded");
                 break;
             case "Magnet":
+                col.gameObject.SetActive(false);
+                gameManager.SendMessage("ApplyPowerUp", 1);
+                break;
             case "DoubleCoins":
+                col.gameObject.SetActive(false);
+                gameManager.SendMessage("ApplyPowerUp", 2);
+                break;
             case "ShieldPowerUp":
                 col.gameObject.SetActive(false);
-                gameManager.SendMessage("ApplyPowerUp", col.tag == "Magnet" ? 1 : col.tag == "DoubleCoins" ? 2 : 3);
+                gameManager.SendMessage("ApplyPowerUp", 3);
                 break;
             case "Enemy":
                 if (manage.PowerUp_shield)

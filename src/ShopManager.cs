@@ -29,11 +29,15 @@ public class ShopManager : MonoBehaviour
         foreach (string stranica in stranice)
         {
             if (PlayerPrefs.HasKey("Like" + stranica))
+            {
                 DisableCard(stranica);
+            }
         }
     }
 
-    /// <summary>Puts the shop before the menus' boards, scaled to the camera's size.</summary>
+    /// <summary>
+    /// Puts the shop before the menus' boards, scaled to the camera's size.
+    /// </summary>
     public static void RescaleShop()
     {
         instance.transform.position = Camera.main.transform.position - Vector3.forward * 2f;
@@ -79,7 +83,9 @@ public class ShopManager : MonoBehaviour
         }
     }
 
-    /// <summary>While time is stopped the cards come in with real-time animation.</summary>
+    /// <summary>
+    /// While time is stopped the cards come in with real-time animation.
+    /// </summary>
     void ShopCardPaused()
     {
         shopCard.SetActive(true);
@@ -92,7 +98,9 @@ public class ShopManager : MonoBehaviour
         StartCoroutine(freeCoinsCard.GetComponent<Animation>().Play("CardUlaz", false, done => { }));
     }
 
-    /// <summary>The page's like button can no longer be pressed and shows as disabled.</summary>
+    /// <summary>
+    /// The page's like button can no longer be pressed and shows as disabled.
+    /// </summary>
     void DisableCard(string stranica)
     {
         Transform button = freeCoinsCard.transform.Find("Like" + stranica + "_card");
@@ -103,15 +111,16 @@ public class ShopManager : MonoBehaviour
     void Update()
     {
         if (!otvorenShop)
+        {
             return;
+        }
 
         if (Input.GetKeyUp(KeyCode.Escape))
         {
             StartCoroutine(CloseCards());
         }
 
-        RaycastHit hit;
-        string item = Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit) ? hit.collider.name : string.Empty;
+        string item = Manage.RaycastFunction(Input.mousePosition);
         if (Input.GetMouseButtonDown(0))
         {
             clickedItem = item;
@@ -123,7 +132,9 @@ public class ShopManager : MonoBehaviour
                 if (item == "Like" + stranica + "_card")
                 {
                     if (PlaySounds.soundOn)
+                    {
                         PlaySounds.Play_Button_OpenLevel();
+                    }
                     LifeManager_new.stranica = stranica;
                     LifeManager_new.lokacijaProvere = "Shop";
                     GameObject.Find("LifeManager").SendMessage("OpenPage");

@@ -1,6 +1,4 @@
 using UnityEngine;
-using System;
-using System.Linq;
 
 /// <summary>
 /// Worlds and their star requirements, read from Resources/Worlds.txt, and the saved progress, read
@@ -32,12 +30,23 @@ public class StagesParser
         Load();
     }
 
-    /// <summary>Parses the worlds and the saved progress (again, after a restart).</summary>
+    /// <summary>
+    /// Parses the worlds and the saved progress (again, after a restart).
+    /// </summary>
     public static void Load()
     {
-        string[] worlds = Resources.Load<TextAsset>("Worlds").text.Split('\n')
-            .Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")).ToArray();
-        totalSets = worlds.Length;
+        string[] lines = Resources.Load<TextAsset>("Worlds").text.Split('\n');
+        string[] worlds = new string[lines.Length];
+        totalSets = 0;
+        foreach (string line in lines)
+        {
+            string world = line.Trim();
+            if (world.Length > 0 && !world.StartsWith("#"))
+            {
+                worlds[totalSets] = world;
+                totalSets++;
+            }
+        }
         SetsInGame = new StageSet[totalSets];
         unlockedWorlds = new bool[totalSets];
         currWorldGridIndex = new int[totalSets];
@@ -48,36 +57,57 @@ public class StagesParser
         }
         currentMoney = PlayerPrefs.GetInt("TotalMoney");
         CountStars();
-        for (int i = 0, needed = 0; i < totalSets; needed += SetsInGame[i].StarRequirement, i++)
+        for (int i = 0; i < totalSets; i++)
         {
-            unlockedWorlds[i] = needed <= currentStars;
-            if (unlockedWorlds[i]) lastUnlockedWorldIndex = i;
+            unlockedWorlds[i] = StarsToOpen(i) <= currentStars;
+            if (unlockedWorlds[i])
+            {
+                lastUnlockedWorldIndex = i;
+            }
         }
     }
 
-    /// <summary>Sums the collected and the possible stars over all worlds.</summary>
+    /// <summary>
+    /// Sums the collected and the possible stars over all worlds.
+    /// </summary>
     public static void CountStars()
     {
-        currentStars = SetsInGame.Sum(s => s.CurrentStarsInStage);
-        totalStars = SetsInGame.Sum(s => s.TotalStarsInStage);
+        currentStars = 0;
+        totalStars = 0;
+        foreach (StageSet set in SetsInGame)
+        {
+            currentStars += set.CurrentStarsInStage;
+            totalStars += set.TotalStarsInStage;
+        }
     }
 
-    /// <summary>Stars needed to open world index: the requirements of the worlds before it.</summary>
+    /// <summary>
+    /// Stars needed to open world index: the requirements of the worlds before it.
+    /// </summary>
     public static int StarsToOpen(int index)
     {
-        return SetsInGame.Take(index).Sum(s => s.StarRequirement);
+        int stars = 0;
+        for (int i = 0; i < index; i++)
+        {
+            stars += SetsInGame[i].StarRequirement;
+        }
+        return stars;
     }
 
     public static void Save()
     {
         for (int i = 0; i < totalSets; i++)
+        {
             PlayerPrefs.SetString("Stars" + i, string.Join(",", SetsInGame[i].starsPerStage));
+        }
         PlayerPrefs.SetInt("TotalMoney", currentMoney);
         PlayerPrefs.Save();
     }
 }
 
-/// <summary>One world: the stars of each of its stages (-1 locked) and the stars it requires.</summary>
+/// <summary>
+/// One world: the stars of each of its stages (-1 locked) and the stars it requires.
+/// </summary>
 public class StageSet
 {
     public int[] starsPerStage;
@@ -86,13 +116,40 @@ public class StageSet
     public StageSet(int stages, int starRequirement, string saved)
     {
         StarRequirement = starRequirement;
-        starsPerStage = saved.Length > 0 ? Array.ConvertAll(saved.Split(','), int.Parse)
-            : Enumerable.Range(0, stages).Select(s => s == 0 ? 0 : -1).ToArray();
+        if (saved.Length > 0)
+        {
+            string[] stars = saved.Split(',');
+            starsPerStage = new int[stars.Length];
+            for (int i = 0; i < stars.Length; i++)
+            {
+                starsPerStage[i] = int.Parse(stars[i]);
+            }
+        }
+        else
+        {
+            // Only the first stage of a world is open on a fresh save.
+            starsPerStage = new int[stages];
+            for (int i = 1; i < stages; i++)
+            {
+                starsPerStage[i] = -1;
+            }
+        }
     }
 
     public int CurrentStarsInStage
     {
-        get { return starsPerStage.Where(s => s > 0).Sum(); }
+        get
+        {
+            int stars = 0;
+            foreach (int s in starsPerStage)
+            {
+                if (s > 0)
+                {
+                    stars += s;
+                }
+            }
+            return stars;
+        }
     }
 
     public int TotalStarsInStage

@@ -65,7 +65,7 @@ public class SwipeControl : MonoBehaviour
             Vector2 pos = new Vector2(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
             if (Input.GetMouseButtonDown(0))
             {
-                clickedItem = RaycastFunction();
+                clickedItem = Manage.RaycastFunction(Input.mousePosition);
                 pressed = mouseRect.Contains(pos);
                 startPos = pos;
                 smoothStartPos = smoothValue + pos.x * partFactor;
@@ -80,7 +80,7 @@ public class SwipeControl : MonoBehaviour
                 dragging = false;
                 if ((pos - startPos).sqrMagnitude < TAP_TOLERANCE)
                 {
-                    Tap(RaycastFunction());
+                    Tap(Manage.RaycastFunction(Input.mousePosition));
                 }
                 else if (pressed)
                 {
@@ -101,12 +101,16 @@ public class SwipeControl : MonoBehaviour
     {
         int world;
         if (item != clickedItem || LifeManager_new.shopOpened || ShopManager.otvorenShop)
+        {
             return;
+        }
 
         if (item == "HolderButtonBack")
         {
             if (PlaySounds.soundOn)
+            {
                 PlaySounds.Play_Button_GoBack();
+            }
             GameObject.Find("ButtonBack").GetComponent<Animation>().Play();
             GoBack();
         }
@@ -115,7 +119,9 @@ public class SwipeControl : MonoBehaviour
             if (StagesParser.unlockedWorlds[world])
             {
                 if (PlaySounds.soundOn)
+                {
                     PlaySounds.Play_Button_OpenLevel();
+                }
                 StagesParser.currSetIndex = world;
                 GameObject.Find("LifeManager").transform.parent = null; // kept on the next scene
                 Application.LoadLevel(4);
@@ -131,11 +137,5 @@ public class SwipeControl : MonoBehaviour
     {
         GameObject.Find("LifeManager").transform.parent = null; // kept on the next scene
         Application.LoadLevel(1);
-    }
-
-    string RaycastFunction()
-    {
-        RaycastHit hit;
-        return Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit) ? hit.collider.name : string.Empty;
     }
 }
