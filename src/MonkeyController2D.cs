@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The running monkey (tagged "Monkey", with a Rigidbody2D and a 2D box). It runs right while its
-/// state is running, jumps on a tap off the buttons or Space (a second jump only with DupliSkok), hangs
-/// on a liana until OtkaciMajmuna, and reports what it touches to _GameManager.
+/// state is running, jumps on a tap off the buttons or Space (a second jump in the air only with
+/// DupliSkok), hangs on a liana until OtkaciMajmuna, and reports what it touches to _GameManager.
 /// </summary>
 public class MonkeyController2D : MonoBehaviour
 {
