@@ -264,7 +264,7 @@ public class Manage : MonoBehaviour
                 PlaySounds.Play_Run();
             }
         }
-        else if (Input.GetKeyUp(KeyCode.Escape))
+        else if (Input.GetKeyUp(KeyCode.Escape) && !ShopManager.otvorenShop)
         {
             // Proveravamo android back-button:
             if (pauseEnabled)

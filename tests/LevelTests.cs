@@ -80,9 +80,10 @@ public class LevelTests : Play
     public void MagnetTakesAndCountsCoinsThatEnterIt()
     {
         StartLevel(0, 1);
-        Find("_GameManager").SendMessage("ApplyPowerUp", 1);
+        GameObject magnet = Scenes.Thing("Magnet", "Magnet", 5.25f, 0);
         GameObject high = Scenes.Thing("Novcic", "Novcic", 30, 3);
         Engine.RunSeconds(3);
+        Assert.False(magnet.activeSelf);
         Assert.False(high.activeSelf);
         int taken = 91 - Object.FindObjectsOfType<Collider2D>().Count(c => c.tag == "Novcic");
         Assert.True(taken > 50);

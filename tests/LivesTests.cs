@@ -211,7 +211,7 @@ public class LivesTests : Play
     }
 
     [Fact]
-    public void CoinsBarOpensTheCardWhilePaused()
+    public void CoinsBarOpensTheCardWhilePausedAndEscapeClosesOnlyTheCard()
     {
         StartLevel(0, 1);
         Tap("Pause");
@@ -220,6 +220,14 @@ public class LivesTests : Play
         Assert.True(Scenes.Get("Shop/FreeCoinsCard").activeSelf);
         Assert.False(FacebookNativeAd.showPause);
         Assert.Equal("NativeAdsDeparting", Scenes.Get("Canvas/PausePopup/NativeAdHolder/AnimationHolder").GetComponent<Animator>().playing);
+
+        float x = Find("Monkey").transform.position.x;
+        Engine.TapKey(KeyCode.Escape);
+        Engine.RunSeconds(2);
+        Assert.False(Scenes.Get("Shop/FreeCoinsCard").activeSelf);
+        Assert.True(Scenes.Get("_GameManager/_GUI/HolderPauseScreen").activeSelf);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal(x, Find("Monkey").transform.position.x);
     }
 
     [Fact]

@@ -235,11 +235,13 @@ namespace UnityEngine
                 }
             foreach ((Collider2D a, Collider2D b) in now.Where(p => !touching.Contains(p)).ToList())
             {
-                if (a.gameObject.activeInHierarchy && a.enabled) a.gameObject.SendMessage("OnTriggerEnter2D", b, SendMessageOptions.DontRequireReceiver);
-                if (b.gameObject.activeInHierarchy && b.enabled) b.gameObject.SendMessage("OnTriggerEnter2D", a, SendMessageOptions.DontRequireReceiver);
+                if (Live(a) && Live(b)) a.gameObject.SendMessage("OnTriggerEnter2D", b, SendMessageOptions.DontRequireReceiver);
+                if (Live(a) && Live(b)) b.gameObject.SendMessage("OnTriggerEnter2D", a, SendMessageOptions.DontRequireReceiver);
             }
             touching = now;
         }
+
+        static bool Live(Collider2D c) => c.gameObject.activeInHierarchy && c.enabled;
 
         static bool HasBody(Collider2D c)
         {
