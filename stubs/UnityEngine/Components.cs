@@ -211,7 +211,7 @@ namespace UnityEngine
         public void AddForce(Vector2 f) => force += f;
     }
 
-    /// <summary>Moves bodies, then raises OnTriggerEnter2D for boxes that start to overlap.</summary>
+    /// <summary>Moves bodies, then raises OnTriggerEnter2D for boxes that start to overlap, while both are still active.</summary>
     internal static class Physics2D
     {
         static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
