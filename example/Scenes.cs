@@ -119,6 +119,7 @@ public static class Scenes
             ad.callToActionButton = t.Find("CallToAction").GetComponent<Button>();
             ad.adChoiceIcon = t.Find("AdChoices").GetComponent<Image>();
             ad.hasCoverImage = true;
+            ad.placementID = "placement_" + parent;
         });
     }
 

@@ -106,7 +106,12 @@ public class FacebookNativeAd : MonoBehaviour {
 
         Debug.Log("POZVAN LOAD AD ZA: " + transform.parent.name);
         if(!FacebookNativeAd.popupActive_doNotShowAd) {
-        NativeAd nativeAd = new NativeAd("YOUR_PLACEMENT_ID");
+        // The ad of the previous load is released before a new one replaces it.
+        if (this.nativeAd)
+        {
+            this.nativeAd.Dispose();
+        }
+        NativeAd nativeAd = new NativeAd(this.placementID);
         this.nativeAd = nativeAd;
 
         // Only the call-to-action button is registered as a clickable view.

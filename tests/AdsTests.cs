@@ -36,7 +36,8 @@ public class AdsTests : Play
         Assert.True(Shown);
 
         Engine.RunSeconds(8);
-        Assert.Equal(2, Loads);
+        Assert.Equal(2, Engine.Log.Count(l => l == "[ads] LoadAd placement_Levels"));
+        Assert.Equal(new[] { "[ads] disposed placement_Levels" }, Engine.Log.Where(l => l.StartsWith("[ads] disposed")));
         Ad.adChoiceIcon.GetComponent<Button>().onClick.Invoke();
         Assert.Equal(new[] { "https://ads.example/choices" }, Application.OpenedUrls);
 
