@@ -144,10 +144,11 @@ public class LifeManager_new : MonoBehaviour {
 			}
 			else
 			{
-				// The resume path starts here. Any countdown is stopped first, so the fresh one
-				// started below recomputes from the saved timestamps instead of two running at
-				// once.
-				leftApp = false;
+				// The resume path starts here. Coming back means the app was left, so a page that
+				// was being opened went to the native app. Any countdown is stopped first, so the
+				// fresh one started below recomputes from the saved timestamps instead of two
+				// running at once.
+				leftApp = true;
 
 				running = false;
 				// The string form of StopCoroutine only stops coroutines started with the string
@@ -1461,6 +1462,13 @@ public class LifeManager_new : MonoBehaviour {
 			}
 				
 			PlayerPrefs.SetInt("Like"+stranica,1);
+			PlayerPrefs.Save();
+		}
+		else
+		{
+			// Offline the page never opens, so the visit that OpenPage marked is not rewarded.
+			otisaoDaLajkuje = false;
+			PlayerPrefs.DeleteKey("otisaoDaLajkuje");
 			PlayerPrefs.Save();
 		}
 	}

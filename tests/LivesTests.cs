@@ -256,6 +256,33 @@ public class LivesTests : Play
 
             Engine.SendPause(true);
             Assert.Equal(1100, StagesParser.currentMoney);
+
+            // The page app opens: the game is left and comes back, and the web page stays shut.
+            Engine.SendPause(false);
+            Tap("LikeZenvirix_card");
+            Assert.True(Engine.RunUntil(() => Application.OpenedUrls.Count == 3, 200, realTime: true));
+            Engine.SendPause(true);
+            Engine.SendPause(false);
+            Assert.True(Engine.RunUntil(() => Engine.Log.Contains("ima facebook aplikaciju trebalo bi"), 200, realTime: true));
+            Assert.Equal("fb://page/100000000000002", Application.OpenedUrls.Last());
+        }
+    }
+
+    [Fact]
+    public void APageChosenOfflineIsNotRewardedOnTheNextLeave()
+    {
+        using (Web offline = new Web(answers: false))
+        {
+            StagesParser.currentMoney = 100;
+            Engine.Load(Scenes.Worlds);
+            Engine.RunFrames(2);
+            Tap("HolderButtonBack/CoinsBar");
+            Tap("LikeBananaIsland_card");
+            Assert.True(Engine.RunUntil(() => !PlayerPrefs.HasKey("otisaoDaLajkuje"), 200, realTime: true));
+            Engine.SendPause(true);
+            Assert.Equal(100, StagesParser.currentMoney);
+            Assert.Empty(Application.OpenedUrls);
+            Assert.False(PlayerPrefs.HasKey("LikeBananaIsland"));
         }
     }
 
