@@ -100,9 +100,9 @@ public class LifeManager : MonoBehaviour {
 
                 //ZAPAMTI VREME PRE PAUZE
                 dateTimePauziran = DateTime.Now;
-                // The TimeSpan is built from day of month, hour, minute and second only. A pause
-                // that crosses a month boundary therefore gives a negative difference.
-                t1 = new TimeSpan(DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
+                // The TimeSpan counts whole days since year 1, so a pause that crosses the end of
+                // a month or a year still gives the time away.
+                t1 = new TimeSpan((int)(DateTime.Now.Ticks / TimeSpan.TicksPerDay), DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
                 Debug.Log("pauzirano u: " + t1.ToString());
                 pauziraneSekunde = DateTime.Now.Second;
                 PlayerPrefs.SetString("pausedTime", t1.ToString());
@@ -111,7 +111,7 @@ public class LifeManager : MonoBehaviour {
         }
         else
         {
-            t2 = new TimeSpan(DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
+            t2 = new TimeSpan((int)(DateTime.Now.Ticks / TimeSpan.TicksPerDay), DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second);
             if (PlayerPrefs.HasKey("pausedTime"))
             {
 
@@ -126,10 +126,9 @@ public class LifeManager : MonoBehaviour {
                 Debug.Log("minutes: " + minut + ", seconds: " + sec);
                 int koliki_je_brojac = minut / requiredMinutes; //koliko srca je + 
                 currentLives += koliki_je_brojac;
-                currentLives = Mathf.Clamp(currentLives, 0, 10);
-                // minut now holds the minutes still left in the current cycle; 47 minutes away
-                // leaves 13.
-                minut = requiredMinutes - minut % requiredMinutes;
+                // minut now holds the minutes away past the whole cycles; 47 minutes away
+                // leaves 7, taken off the countdown below.
+                minut = minut % requiredMinutes;
 
                 if (seconds - sec >= 0)
                     seconds = seconds - sec;
@@ -150,9 +149,12 @@ public class LifeManager : MonoBehaviour {
                     minutes = minutes - minut;
                 else
                 {
-                    minut = requiredMinutes - 1 - minut % requiredMinutes;
-                    minutes = minut - minutes;
+                    // The countdown ran out while away: one more life, and the rest of the
+                    // minutes come off a fresh cycle.
+                    minutes = minutes - minut + requiredMinutes;
+                    currentLives++;
                 }
+                currentLives = Mathf.Clamp(currentLives, 0, 10);
 
             }
             else

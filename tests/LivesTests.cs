@@ -304,19 +304,24 @@ public class LivesTests : Play
         Assert.False(Scenes.Get("Shop/FreeCoinsCard/LikeZenvirix_card").GetComponent<Collider>().enabled);
     }
 
+    /// <summary>The countdown from 19:59 takes off the time away past whole lives, over a second leave too.</summary>
     [Theory]
-    [InlineData(5, 45, 7, @"^\d\d:\d\d$")]
-    [InlineData(9, 45, 10, "^FULL$")]
-    public void OldLifeManagerAddsALifeForEachTwentyMinutesAway(int lives, int minutesAway, int expected, string timer)
+    [InlineData(5, 7, "^14:5[89]$", 45)]
+    [InlineData(9, 10, "^FULL$", 45)]
+    [InlineData(5, 8, "^19:5[89]$", 45, 15)]
+    public void OldLifeManagerAddsALifeForEachTwentyMinutesAway(int lives, int expected, string timer, params int[] minutesAway)
     {
         LifeManager old = Engine.Attach<LifeManager>(new GameObject("OldLifeManager"));
         Engine.RunFrames(1);
         LifeManager.currentLives = lives;
-        Engine.SendPause(true);
-        DateTime now = DateTime.Now;
-        PlayerPrefs.SetString("pausedTime", (new TimeSpan(now.Day, now.Hour, now.Minute, now.Second) - TimeSpan.FromMinutes(minutesAway)).ToString());
-        Engine.SendPause(false);
-        Engine.RunFrames(1);
+        foreach (int away in minutesAway)
+        {
+            Engine.SendPause(true);
+            DateTime then = DateTime.Now.AddMinutes(-away);
+            PlayerPrefs.SetString("pausedTime", new TimeSpan((int)(then.Ticks / TimeSpan.TicksPerDay), then.Hour, then.Minute, then.Second).ToString());
+            Engine.SendPause(false);
+            Engine.RunFrames(1);
+        }
         Assert.Equal(expected, LifeManager.currentLives);
         Assert.Matches(timer, LifeManager.LivesTimer);
     }
