@@ -1024,6 +1024,7 @@ public class LifeManager_new : MonoBehaviour {
 		{
 			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").localScale = new Vector3(4.06072f,4.06072f,4.06072f);
 			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").position = Camera.main.transform.position - Vector3.forward * (8);
+			postavljenScale = false;
 
 			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives/HolderTable/Table/NoMoreLives_Back").gameObject.SetActive(true);
 			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives/HolderTable/Table/ButtonMain_NoMoreLives").gameObject.SetActive(false);
@@ -1031,7 +1032,12 @@ public class LifeManager_new : MonoBehaviour {
 		else
 		{
 
-			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").localScale = transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").localScale * Camera.main.orthographicSize / 12.5f;
+			// Scaled once, as in NoMoreLives, so repeated calls do not compound.
+			if(!postavljenScale)
+			{
+				transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").localScale = transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").localScale * Camera.main.orthographicSize / 12.5f;
+				postavljenScale = true;
+			}
 			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").position = Camera.main.transform.position - Vector3.forward * (10);
 
 			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives/HolderTable/Table/NoMoreLives_Back").gameObject.SetActive(false);

@@ -167,6 +167,10 @@ public class LivesTests : Play
         Assert.True(FacebookNativeAd.showPause);
         Assert.True(Engine.RunUntil(() => !NoMoreLives.activeSelf, 200, realTime: true));
         Assert.Equal(0f, Time.timeScale);
+
+        Vector3 scale = NoMoreLives.transform.localScale;
+        Find("LifeManager").SendMessage("showNoMoreLives", false);
+        Assert.Equal(scale, NoMoreLives.transform.localScale);
     }
 
     [Fact]
