@@ -43,21 +43,23 @@ public static class Scenes
         return go;
     }
 
+    /// <summary>A box that taps hit, on the GUI layer that the menus and the HUD are on.</summary>
+    static GameObject Box(GameObject go, float w, float h)
+    {
+        go.AddComponent<Collider>().size = new Vector3(w, h, 0.1f);
+        go.layer = LayerMask.NameToLayer("GUI");
+        return go;
+    }
+
     /// <summary>A tappable box at a local position.</summary>
     static GameObject Button(Transform root, string path, float x, float y, float z = 0, float w = 2, float h = 1)
     {
         Transform t = root.Find(path);
         t.localPosition = new Vector3(x, y, z);
-        t.gameObject.AddComponent<Collider>().size = new Vector3(w, h, 0.1f);
-        return t.gameObject;
+        return Box(t.gameObject, w, h);
     }
 
-    static GameObject Button(string path, float x, float y, float z = 0, float w = 2, float h = 1)
-    {
-        GameObject go = At(path, x, y, z);
-        go.AddComponent<Collider>().size = new Vector3(w, h, 0.1f);
-        return go;
-    }
+    static GameObject Button(string path, float x, float y, float z = 0, float w = 2, float h = 1) => Box(At(path, x, y, z), w, h);
 
     static Camera Camera()
     {
@@ -83,13 +85,13 @@ public static class Scenes
 
         GameObject shop = new GameObject("Shop");
         Transform free = shop.transform.Find("FreeCoinsCard");
-        free.gameObject.AddComponent<Collider>().size = new Vector3(10, 7, 0.1f);
+        Box(free.gameObject, 10, 7);
         Button(free, "TextFreeCoinsUp1", 0, 2, -0.1f);
         Button(free, "LikeBananaIsland_card", -2, 0, -0.1f).transform.Find("Disabled").GetComponent<Renderer>().enabled = false;
         Button(free, "LikeZenvirix_card", 2, 0, -0.1f).transform.Find("Disabled").GetComponent<Renderer>().enabled = false;
         Button(free, "CloseFreeCoinsCard", 4, 3, -0.1f, 1, 1);
         Transform card = shop.transform.Find("ShopCard");
-        card.gameObject.AddComponent<Collider>().size = new Vector3(10, 7, 0.1f);
+        Box(card.gameObject, 10, 7);
         Button(card, "CloseShopCard", 4, 3, -0.1f, 1, 1);
         Engine.Attach<ShopManager>(shop);
 

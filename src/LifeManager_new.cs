@@ -1164,7 +1164,8 @@ public class LifeManager_new : MonoBehaviour {
 		
 		ray = Camera.main.ScreenPointToRay(vector);
 		
-		if (Physics.Raycast(ray, out hitInfo,(float) LayerMask.NameToLayer("GUI"))) 
+		// Any distance, and only colliders on the GUI layer.
+		if (Physics.Raycast(ray, out hitInfo, Mathf.Infinity, 1 << LayerMask.NameToLayer("GUI"))) 
 		{
 			return hitInfo.collider.name;
 		}

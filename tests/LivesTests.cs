@@ -92,6 +92,7 @@ public class LivesTests : Play
     {
         Engine.Load(Scenes.Worlds);
         Engine.RunFrames(2);
+        Camera.main.transform.position = new Vector3(0, 0, -10); // a camera farther back still reaches the buttons
         Tap("ButtonPlus1");
         Assert.False(LifeManager_new.shopOpened);
         Assert.Equal("MaxLives", Played);

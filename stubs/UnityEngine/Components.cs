@@ -173,11 +173,11 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity)
+        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = ~0)
         {
             hit = default;
             float best = float.PositiveInfinity;
-            foreach (Collider c in Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Collider>().Where(c => c && c.enabled))
+            foreach (Collider c in Engine.AllObjects().Where(g => g.activeInHierarchy && (layerMask & 1 << g.layer) != 0).SelectMany(g => g.components).OfType<Collider>().Where(c => c && c.enabled))
             {
                 Vector3 p = c.transform.position, h = c.Half;
                 float near = 0, far = maxDistance;

@@ -59,6 +59,7 @@ namespace UnityEngine
         bool active = true;
 
         public string tag = "Untagged";
+        public int layer;
         public Transform transform { get; }
 
         public GameObject() : this("New Game Object") { }
