@@ -184,6 +184,7 @@ public static class Scenes
         {
             l.obj = new[] { grid };
             l.arrayOfLeafs = leafs;
+            l.xDist = 20;
         });
     }
 

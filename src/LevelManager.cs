@@ -172,7 +172,6 @@ public class LevelManager : MonoBehaviour
         GameObject.Find("LifeManager").SendMessage("ToggleExtension", true);
         GameObject.Find("LifeManager").transform.parent = GameObject.Find("HolderButtonBack").transform;
        GameObject.Find("LifeManager").transform.localPosition = new Vector3(5.8f, GameObject.Find("CoinsBar").transform.localPosition.y, 0f);
-        xDist = 0;
         xDistFactor = 0;
         if (!swipeCtrl)
         {

@@ -70,6 +70,16 @@ public class LevelScreenTests : Play
     }
 
     [Fact]
+    public void ASwipeMovesTheBoardsByThePageSpacing()
+    {
+        Engine.Load(Scenes.Levels);
+        Engine.RunFrames(2);
+        Engine.Click(new Vector3(1500, 500), new Vector3(500, 500));
+        Engine.RunSeconds(2);
+        Assert.Equal(-1.08f * 20, Find("Grid1").transform.position.x, 1);
+    }
+
+    [Fact]
     public void EscapeReturnsToTheWorlds()
     {
         Engine.Load(Scenes.Levels);
