@@ -308,8 +308,8 @@ public class SwipeLevels : MonoBehaviour {
 								}
 							}
 							
-							// Toggle setting for clicking the edge
-							if (clickEdgeToSwitch) {
+							// Toggle setting for clicking the edge (a tap on a level is the level's only)
+							if (clickEdgeToSwitch && !(clickedOnObj != null && int.TryParse(clickedOnObj.name, out _))) {
 								/// step one left in the list if click occured on left edge of the list (and we are not at the beginning of the list)
 								if(leftEdgeRectForClickSwitch.Contains(tPos)) {
 									currentValue -= 1;
