@@ -95,6 +95,8 @@ public class FakeLoading : MonoBehaviour {
             // On resume with the overlay up and time frozen, removal counts real time instead.
             if(FakeLoading.Instance.transform.GetChild(0).gameObject.activeSelf) {
             if(Time.timeScale == 0) {
+                    // The timer restarts from the latest resume, as the Invoke does from the pause.
+                    StopCoroutine("RemoveTimerWithZeroTimeScale");
                     StartCoroutine("RemoveTimerWithZeroTimeScale");
             }
             

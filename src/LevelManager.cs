@@ -99,9 +99,8 @@ public class LevelManager : MonoBehaviour
                 // Boards are numbered from 1, so index 0 shows "1".
                 GameObject.Find(prefix + i + "/HolderLevelBoard/LevelsOpen/LevelsNumberTextUp").GetComponent<TextMesh>().text = (i + 1) + "";
                 GameObject.Find(prefix + i + "/HolderLevelBoard/LevelsOpen/LevelsNumberTextDown").GetComponent<TextMesh>().text = (i + 1) + "";
-                // Random.Range with floats can return its upper bound 4, which the cast turns into
-                // 4. That index is past a four-entry arrayOfLeafs.
-                setLeafs((int)Random.Range(0f, 4f), i);
+                // Random.Range with ints leaves out its upper bound, so the index is 0 to 3.
+                setLeafs(Random.Range(0, 4), i);
                 setStarsToLevelObj(i, currentLevelStars);
             }
         }

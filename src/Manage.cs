@@ -259,6 +259,8 @@ public class Manage : MonoBehaviour
             goScreen2.SetActive(false);
             playerController.runAnimationSpeed = 1.25f;
             playerController.state = MonkeyController2D.State.running;
+            GameObject.Find("PrinceGorilla").GetComponent<Animator>().SetBool("Run", true);
+            pauseEnabled = true;
             if (PlaySounds.soundOn)
             {
                 PlaySounds.Play_Run();
