@@ -39,7 +39,7 @@ public class Example3DObj : MonoBehaviour {
 		swipeCtrl.Setup();
 		// Example: 4 objects give maxValue 3, so with the default range 0..3 objects sit xDist/3 =
 		// 1 unit apart.
-		swipeSmoothFactor = (float)1/(float)swipeCtrl.maxValue;
+		swipeSmoothFactor = 1f/swipeCtrl.maxValue;
 	}
 
 	/// <summary>
@@ -64,7 +64,7 @@ public class Example3DObj : MonoBehaviour {
 			// falls to 0 one slot away.
 			obj[a].position = new Vector3(minXPos + (a*(xDist*swipeSmoothFactor)) - 
 				(swipeCtrl.smoothValue*(swipeSmoothFactor*xDist)),
-				0.5f*(1f-Mathf.Clamp(Mathf.Abs((float)a-swipeCtrl.smoothValue),0f,1f)),
+				0.5f*(1f-Mathf.Clamp(Mathf.Abs(a-swipeCtrl.smoothValue),0f,1f)),
 				obj[a].position.z);
 
         }

@@ -42,11 +42,10 @@ public class FakeLoading : MonoBehaviour {
         if(transform.GetChild(0).GetChild(0).position.z != Camera.main.transform.position.z + 1)
         {
 
-            Transform ttemp = transform.GetChild(0).GetChild(0);
-            Vector3 vtemp = new Vector3(Camera.main.transform.position.x, Camera.main.transform.position.y, Camera.main.transform.position.z + 1);
+            Vector3 inFrontOfCamera = new Vector3(Camera.main.transform.position.x, Camera.main.transform.position.y, Camera.main.transform.position.z + 1);
 
-            transform.GetChild(0).GetChild(1).position = vtemp;
-            ttemp.position = vtemp;
+            transform.GetChild(0).GetChild(1).position = inFrontOfCamera;
+            transform.GetChild(0).GetChild(0).position = inFrontOfCamera;
         }
 
     }
@@ -72,11 +71,10 @@ public class FakeLoading : MonoBehaviour {
                 // Drops any pending removal so the timer restarts from this pause.
                 CancelInvoke("DisableFakeLoadingPopup");
 
-                Transform ttemp = transform.GetChild(0).GetChild(0);
-                Vector3 vtemp = new Vector3(Camera.main.transform.position.x, Camera.main.transform.position.y, Camera.main.transform.position.z + 1);
+                Vector3 inFrontOfCamera = new Vector3(Camera.main.transform.position.x, Camera.main.transform.position.y, Camera.main.transform.position.z + 1);
 
-                transform.GetChild(0).GetChild(1).position = vtemp;
-                ttemp.position = vtemp;
+                transform.GetChild(0).GetChild(1).position = inFrontOfCamera;
+                transform.GetChild(0).GetChild(0).position = inFrontOfCamera;
 
                 transform.GetChild(0).gameObject.SetActive(true);
 

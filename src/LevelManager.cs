@@ -185,7 +185,7 @@ public class LevelManager : MonoBehaviour
         // Opens on the page saved for this world instead of page 0.
         swipeCtrl.currentValue = StagesParser.currWorldGridIndex[StagesParser.currSetIndex];
         swipeCtrl.startValue = 0;
-        swipeCtrl.partWidth = Screen.width / (swipeCtrl.maxValue);
+        swipeCtrl.partWidth = Screen.width / swipeCtrl.maxValue;
         swipeCtrl.Setup();
         swipeSmoothFactor = 1.08f;
 

@@ -80,7 +80,6 @@ public class LifeManager : MonoBehaviour {
         {
             Debug.Log("Focus true");
             dateTimePauziran = DateTime.Now;
-            string str = dateTimePauziran.ToString(pattern);
             DateTime.TryParseExact(LivesTimer, pattern, null, System.Globalization.DateTimeStyles.None, out dateTime);
         }
         else

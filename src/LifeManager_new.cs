@@ -352,9 +352,9 @@ public class LifeManager_new : MonoBehaviour {
 			DateTime a;
 			// A year of 0 means no stored time, so the calculation starts from now.
 			if(year!=0)
-				a = new DateTime(year, month, day, hours, minutes, seconds, 0).AddSeconds(-(trajanjeZivota));
+				a = new DateTime(year, month, day, hours, minutes, seconds, 0).AddSeconds(-trajanjeZivota);
 			else
-				a = DateTime.Now.AddSeconds(-(trajanjeZivota));
+				a = DateTime.Now.AddSeconds(-trajanjeZivota);
 			
 			PlayerPrefs.SetInt("day", a.Day);
 			PlayerPrefs.SetInt("year", a.Year);
@@ -484,7 +484,7 @@ public class LifeManager_new : MonoBehaviour {
 					
 					// Whole lives earned in the time away. For example, 1300 s away with
 					// trajanjeZivota 600 gives 2.
-					int time = (int)((total)/(trajanjeZivota));
+					int time = (int)(total/trajanjeZivota);
 					
 					startCount = PlayerPrefs.GetFloat("count");
 					
@@ -494,7 +494,7 @@ public class LifeManager_new : MonoBehaviour {
 					// total 1300 give 2 lives and startCount = 600 - (1300 - 200) % 600 = 100.
 					if(PlayerPrefs.GetFloat("count")<total)
 					{
-						time = 1 + (int)((total - startCount)/(trajanjeZivota));
+						time = 1 + (int)((total - startCount)/trajanjeZivota);
 						startCount = trajanjeZivota - (total - startCount) % trajanjeZivota;
 						// total is zeroed so the subtraction below does not take the away time off
 						// a second time.
@@ -974,7 +974,7 @@ public class LifeManager_new : MonoBehaviour {
 		{
 			uMeniju = true;
 			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").localScale = new Vector3(4.06072f,4.06072f,4.06072f);
-			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").position = Camera.main.transform.position - Vector3.forward * (4);
+			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").position = Camera.main.transform.position - Vector3.forward * 4;
 
 			postavljenScale = false;
 		}
@@ -990,7 +990,7 @@ public class LifeManager_new : MonoBehaviour {
 				postavljenScale = true;
 			}
 
-			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").position = Camera.main.transform.position - Vector3.forward * (25);
+			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").position = Camera.main.transform.position - Vector3.forward * 25;
 		}
 		noMoreLives_Timer.text = vremeText.text;
 
@@ -1023,7 +1023,7 @@ public class LifeManager_new : MonoBehaviour {
 		if(Meni)
 		{
 			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").localScale = new Vector3(4.06072f,4.06072f,4.06072f);
-			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").position = Camera.main.transform.position - Vector3.forward * (8);
+			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").position = Camera.main.transform.position - Vector3.forward * 8;
 			postavljenScale = false;
 
 			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives/HolderTable/Table/NoMoreLives_Back").gameObject.SetActive(true);
@@ -1038,7 +1038,7 @@ public class LifeManager_new : MonoBehaviour {
 				transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").localScale = transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").localScale * Camera.main.orthographicSize / 12.5f;
 				postavljenScale = true;
 			}
-			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").position = Camera.main.transform.position - Vector3.forward * (10);
+			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives").position = Camera.main.transform.position - Vector3.forward * 10;
 
 			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives/HolderTable/Table/NoMoreLives_Back").gameObject.SetActive(false);
 			transform.Find("LifeMenagerAnimationHolder/HolderNoMoreLives/HolderTable/Table/ButtonMain_NoMoreLives").gameObject.SetActive(true);

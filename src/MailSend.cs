@@ -27,7 +27,7 @@ public class MailSend {
 
             SmtpClient client = new SmtpClient("mail.example");
             client.Port = 25;
-            client.Credentials = (ICredentialsByHost)new NetworkCredential("game@mail.example", "PASSWORD_PLACEHOLDER");
+            client.Credentials = new NetworkCredential("game@mail.example", "PASSWORD_PLACEHOLDER");
             client.EnableSsl = true;
             certificateValidation = (object s, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) =>
             {

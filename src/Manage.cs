@@ -1233,7 +1233,7 @@ public class Manage : MonoBehaviour
         StagesParser.saving = false;
         // After stage index 7, the like popup appears if either page is still not liked. Liked
         // pages were already disabled in Awake.
-        if (StagesParser.currStageIndex == (7))
+        if (StagesParser.currStageIndex == 7)
         {
 
             if (PlayerPrefs.HasKey("LikeBananaIsland") == false || PlayerPrefs.HasKey("LikeZenvirix") == false)

@@ -168,8 +168,7 @@ public class SwipeLevels : MonoBehaviour {
 		arrayOfWorlds = new GameObject[StagesParser.totalSets];
 
 		for(int i = 0; i < StagesParser.totalSets; ++i){
-			GameObject worldObj = null;
-			worldObj = Instantiate(worldPrefab) as GameObject;
+			GameObject worldObj = Instantiate(worldPrefab) as GameObject;
 			worldObj.name = worldCounter.ToString();
 		}
 	}
@@ -381,7 +380,7 @@ public class SwipeLevels : MonoBehaviour {
 	void OnGUI () {
 		if (debug) {
 			if(Input.touchCount > 0) {
-				GUI.Label(new Rect(UnityEngine.Input.GetTouch(0).position.x + 15,Screen.height - UnityEngine.Input.GetTouch(0).position.y - 60,200,100), "pos : " + pos + "\ntPos: " + tPos);
+				GUI.Label(new Rect(Input.GetTouch(0).position.x + 15,Screen.height - Input.GetTouch(0).position.y - 60,200,100), "pos : " + pos + "\ntPos: " + tPos);
 			}
 
 			GUI.matrix = matrix;

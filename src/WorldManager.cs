@@ -35,7 +35,7 @@ public class WorldManager : MonoBehaviour {
     /// Running threshold shown on locked worlds; it starts at world 0's requirement and grows by
     /// each later world's requirement, so it is one world ahead of potrebneZvezdice.
     /// </summary>
-    int starCounter = (StagesParser.SetsInGame[0].StarRequirement);
+    int starCounter = StagesParser.SetsInGame[0].StarRequirement;
     Vector3 btnBackPos;
     Vector3 totalBarPos;
 
@@ -107,7 +107,7 @@ public class WorldManager : MonoBehaviour {
 		swipeCtrl.Setup();
         // Spaces boxes so the full swipe range maps onto xDist; with 5 worlds each step moves a
         // quarter of xDist.
-        swipeSmoothFactor = 1 / (float)(swipeCtrl.maxValue);
+        swipeSmoothFactor = 1f / swipeCtrl.maxValue;
 
         ZenvirixCMS.Instance.IsBannerAvailable(1);
     }
