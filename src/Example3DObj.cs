@@ -51,8 +51,8 @@ public class Example3DObj : MonoBehaviour {
 		for(int a = 0; a<obj.Length; a++){
 			
 			
-			Color origColor1 = obj[a].GetComponent<Renderer>().material.color;
-			obj[a].GetComponent<Renderer>().material.color = new Color(origColor1.r, origColor1.g, origColor1.b, 0.2f);		
+			Color origColor = obj[a].GetComponent<Renderer>().material.color;
+			obj[a].GetComponent<Renderer>().material.color = new Color(origColor.r, origColor.g, origColor.b, 0.2f);		
 		}
     }
 	void Update () {

@@ -110,7 +110,7 @@ public class LevelManager : MonoBehaviour
 
 
 
-        /// World
+        // World
 
         GameObject.Find("World").transform.Find("WorldNumber" + (StagesParser.currSetIndex+ 1)).gameObject.SetActive(true);
         GameObject.Find("World").transform.Find("WorldNumber" + (StagesParser.currSetIndex + 1)).GetChild(0).gameObject.SetActive(true);

@@ -37,7 +37,7 @@ public class LifeManager_new : MonoBehaviour {
 	bool letsPlay = false;
 
 	/* PAUZA */
-	bool helpBool;
+	bool animationDone;
 	bool postavljenScale = false;
 	bool uMeniju = false;
 
@@ -55,7 +55,7 @@ public class LifeManager_new : MonoBehaviour {
 	Vector3 originalScale;
 	public static bool running = false;
 	private static DateTime timeToShowNextElement;
-	GameObject temp;
+	GameObject pressedItem;
 
 	bool leftApp = false;
 
@@ -683,16 +683,16 @@ public class LifeManager_new : MonoBehaviour {
 				
 			if(clickedItem.Equals("Buy Button"))
 			{
-				temp = GameObject.Find(clickedItem);
-				originalScale = temp.transform.localScale;
+				pressedItem = GameObject.Find(clickedItem);
+				originalScale = pressedItem.transform.localScale;
 				// Pressing the buy button shrinks it to 80% as feedback. originalScale is restored
 				// on release.
-				temp.transform.localScale = originalScale * 0.8f;
+				pressedItem.transform.localScale = originalScale * 0.8f;
 			}
 			else if(!clickedItem.Equals(String.Empty))
 			{
-				temp = GameObject.Find(clickedItem);
-				originalScale = temp.transform.localScale;
+				pressedItem = GameObject.Find(clickedItem);
+				originalScale = pressedItem.transform.localScale;
 			}
 		}
 		else if(Input.GetMouseButtonUp(0))
@@ -708,8 +708,8 @@ public class LifeManager_new : MonoBehaviour {
 			}
 			else
 			{
-				if(!clickedItem.Equals(String.Empty) && temp!=null)
-					temp.transform.localScale = originalScale;
+				if(!clickedItem.Equals(String.Empty) && pressedItem!=null)
+					pressedItem.transform.localScale = originalScale;
 
 				if(clickedItem.Equals(releasedItem))
 				{
@@ -1068,19 +1068,19 @@ public class LifeManager_new : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Waits until the played clip reports completion through helpBool, then resets the flag for
-	/// the next use. helpBool is shared, so overlapping calls end together.
+	/// Waits until the played clip reports completion through animationDone, then resets the flag
+	/// for the next use. animationDone is shared, so overlapping calls end together.
 	/// </summary>
 	IEnumerator showNoMoreLivesAnim(string ime)
 	{
-		StartCoroutine(AnimationExtensions.Play(transform.GetChild(0).GetComponent<Animation>(), ime, false, delegate {helpBool = true;}));
+		StartCoroutine(AnimationExtensions.Play(transform.GetChild(0).GetComponent<Animation>(), ime, false, delegate {animationDone = true;}));
 
-		while(!helpBool)
+		while(!animationDone)
 		{
 			yield return null;
 		}
 
-		helpBool = false;
+		animationDone = false;
 	}
 
 	/* PAUZA */
@@ -1365,18 +1365,18 @@ public class LifeManager_new : MonoBehaviour {
 
 	/// <summary>
 	/// Plays a clip on another object with real-time animation and waits for it to finish, sharing
-	/// helpBool with showNoMoreLivesAnim.
+	/// animationDone with showNoMoreLivesAnim.
 	/// </summary>
 	IEnumerator PausedAnim(Transform obj, string ime)
 	{
-		StartCoroutine(AnimationExtensions.Play(obj.GetComponent<Animation>(), ime, false, delegate {helpBool = true;}));
+		StartCoroutine(AnimationExtensions.Play(obj.GetComponent<Animation>(), ime, false, delegate {animationDone = true;}));
 
-		while(!helpBool)
+		while(!animationDone)
 		{
 			yield return null;
 		}
 		
-		helpBool = false;
+		animationDone = false;
 	}
 
 	
@@ -1419,21 +1419,21 @@ public class LifeManager_new : MonoBehaviour {
 		}
 	}
 
-	IEnumerator otvaranjeStranice(string url, string stranicaa)
+	IEnumerator otvaranjeStranice(string url, string imeStranice)
 	{
 		leftApp = false;
 		
 		string ID_stranice = String.Empty;
 
-		if(stranicaa == "BananaIsland")
+		if(imeStranice == "BananaIsland")
 		{
 			ID_stranice = "100000000000001";
-			stranica = stranicaa;
+			stranica = imeStranice;
 		}
-		else if(stranicaa == "Zenvirix")
+		else if(imeStranice == "Zenvirix")
 		{
 			ID_stranice = "100000000000002";
-			stranica = stranicaa;
+			stranica = imeStranice;
 		}
 		
 		// Network connection check

@@ -29,7 +29,7 @@ public class Manage : MonoBehaviour
 
     public AnimationClip showPauseAnimation, dropPauseAnimation;
     
-    private bool helpBool;
+    private bool animationDone;
     private System.Action command;
 
     private string clickedItem;
@@ -60,7 +60,7 @@ public class Manage : MonoBehaviour
 
     private Vector3 originalScale;
     private bool nemaReklame = false;
-    private GameObject temp;
+    private GameObject pressedItem;
 	private int liked;
     Transform canvas;
     bool tutorialLevel;
@@ -290,7 +290,7 @@ public class Manage : MonoBehaviour
                 {
                     Time.timeScale = 0f;
                     // StopAllCoroutines ends any drop animation or countdown still running, so
-                    // only one countdown ticks and helpBool is not set by an older animation.
+                    // only one countdown ticks and animationDone is not set by an older animation.
                     StopAllCoroutines();
                     StartCoroutine(showPauseScreen());
                     StartCoroutine(continueCountdown());
@@ -353,9 +353,9 @@ public class Manage : MonoBehaviour
                 GameObject whatWeClicked = GameObject.Find(clickedItem);
                 originalScale = whatWeClicked.transform.localScale;
                 // Popup buttons shrink to 80% while held. The release handler restores
-                // originalScale on temp, so only one pressed item is tracked at a time.
+                // originalScale on pressedItem, so only one pressed item is tracked at a time.
                 whatWeClicked.transform.localScale = originalScale * 0.8f;
-                temp = whatWeClicked;
+                pressedItem = whatWeClicked;
             }
             else
             {
@@ -365,7 +365,7 @@ public class Manage : MonoBehaviour
                 {
                     GameObject whatWeClicked = GameObject.Find(clickedItem);
                     originalScale = whatWeClicked.transform.localScale;
-                    temp = whatWeClicked;
+                    pressedItem = whatWeClicked;
                 }
             }
         }
@@ -375,9 +375,9 @@ public class Manage : MonoBehaviour
             releasedItem = RaycastFunction(Input.mousePosition);
             if (clickedItem != string.Empty && clickedItem != "Buy Button")
             {
-                if (temp != null)
+                if (pressedItem != null)
                 {
-                    temp.transform.localScale = originalScale;
+                    pressedItem.transform.localScale = originalScale;
                 }
             }
             if (clickedItem == releasedItem)
@@ -522,9 +522,8 @@ public class Manage : MonoBehaviour
                     }
 
 
-                    GameObject x;
-                    x = GameObject.Find("Menu_Failed");
-                    x.GetComponent<Animation>().Play("ClickMenu");
+                    GameObject button = GameObject.Find("Menu_Failed");
+                    button.GetComponent<Animation>().Play("ClickMenu");
 
                     if (PlaySounds.BackgroundMusic_Gameplay.isPlaying)
                     {
@@ -538,7 +537,7 @@ public class Manage : MonoBehaviour
                         // DoAfterAnimation runs command once the click animation stops. Only the
                         // last command assigned before it starts is run.
                         command = () => Application.LoadLevel(4);
-                        StartCoroutine(DoAfterAnimation(x, "ClickMenu"));
+                        StartCoroutine(DoAfterAnimation(button, "ClickMenu"));
                         // The interstitial is requested a quarter second after the click, while
                         // the button animation is still playing and before the scene loads.
                         Invoke("ShowFailedInterstitial", 0.25f);
@@ -555,14 +554,13 @@ public class Manage : MonoBehaviour
                     // 0) allows a restart.
                     if (LifeManager_new.lifeLeft > 0)
                     {
-                        GameObject x;
-                        x = GameObject.Find("Restart_Failed");
-                        x.GetComponent<Animation>().Play("ClickRestart");
+                        GameObject button = GameObject.Find("Restart_Failed");
+                        button.GetComponent<Animation>().Play("ClickRestart");
                         GameObject.Find("LifeManager").transform.parent = null;
 
                         
                         command = () => Application.LoadLevel("LoadingScene");
-                        StartCoroutine(DoAfterAnimation(x, "ClickRestart"));
+                        StartCoroutine(DoAfterAnimation(button, "ClickRestart"));
                         Invoke("ShowFailedInterstitial", 0.25f);
                         
                         
@@ -586,9 +584,8 @@ public class Manage : MonoBehaviour
                     {
                         PlaySounds.Play_Button_GoBack();
                     }
-                    GameObject x;
-                    x = GameObject.Find("Menu_Win");
-                    x.GetComponent<Animation>().Play("ClickMenu");
+                    GameObject button = GameObject.Find("Menu_Win");
+                    button.GetComponent<Animation>().Play("ClickMenu");
                     
                     if (StagesParser.isJustOpened)
                     {
@@ -602,7 +599,7 @@ public class Manage : MonoBehaviour
                         
 							GameObject.Find("LifeManager").transform.parent = null;
 							command = () => Application.LoadLevel(3);
-							StartCoroutine(DoAfterAnimation(x, "ClickMenu"));
+							StartCoroutine(DoAfterAnimation(button, "ClickMenu"));
                         
                     }
                     
@@ -610,7 +607,7 @@ public class Manage : MonoBehaviour
                     {
 						GameObject.Find("LifeManager").transform.parent = null;
 						command = () => Application.LoadLevel(4);
-						StartCoroutine(DoAfterAnimation(x, "ClickMenu"));
+						StartCoroutine(DoAfterAnimation(button, "ClickMenu"));
                     }
                         
                 }
@@ -621,9 +618,8 @@ public class Manage : MonoBehaviour
                     {
                         PlaySounds.Play_Button_NextLevel();
                     }
-                    GameObject x;
-                    x = GameObject.Find("Next_Win");
-                    x.GetComponent<Animation>().Play("ClickNext");
+                    GameObject button = GameObject.Find("Next_Win");
+                    button.GetComponent<Animation>().Play("ClickNext");
                     // The Next collider is disabled at once so a second tap cannot advance the
                     // stage index twice.
                     GameObject.Find(releasedItem).GetComponent<Collider>().enabled = false;
@@ -664,7 +660,7 @@ public class Manage : MonoBehaviour
                             
                         }
 
-                        StartCoroutine(DoAfterAnimation(x, "ClickNext"));
+                        StartCoroutine(DoAfterAnimation(button, "ClickNext"));
                         Invoke("ShowNextInterstitial", 0.25f);
                     }
                     else if (StagesParser.currStageIndex == 3)
@@ -672,7 +668,7 @@ public class Manage : MonoBehaviour
                         StagesParser.currStageIndex++;
                         GameObject.Find("LifeManager").transform.parent = null;
                         command = () => Application.LoadLevel("LoadingScene");
-                        StartCoroutine(DoAfterAnimation(x, "ClickNext"));
+                        StartCoroutine(DoAfterAnimation(button, "ClickNext"));
                         Invoke("ShowNextInterstitial", 0.25f);
    
                     }
@@ -681,7 +677,7 @@ public class Manage : MonoBehaviour
                         StagesParser.currStageIndex++;
                         GameObject.Find("LifeManager").transform.parent = null;
                         command = () => Application.LoadLevel("LoadingScene");
-                        StartCoroutine(DoAfterAnimation(x, "ClickNext"));
+                        StartCoroutine(DoAfterAnimation(button, "ClickNext"));
                         Invoke("ShowNextInterstitial", 0.25f);
                     }
                     
@@ -693,12 +689,11 @@ public class Manage : MonoBehaviour
                     {
                         PlaySounds.Play_Button_RestartLevel();
                     }
-                    GameObject x;
-                    x = GameObject.Find("Restart_Win");
-                    x.GetComponent<Animation>().Play("ClickRestart");
+                    GameObject button = GameObject.Find("Restart_Win");
+                    button.GetComponent<Animation>().Play("ClickRestart");
                     GameObject.Find("LifeManager").transform.parent = null;
                     command = () => Application.LoadLevel(Application.loadedLevel);
-                    StartCoroutine(DoAfterAnimation(x, "ClickRestart"));
+                    StartCoroutine(DoAfterAnimation(button, "ClickRestart"));
 
                 }
 				else if (releasedItem == "RateButtonYES") 
@@ -922,19 +917,19 @@ public class Manage : MonoBehaviour
     }
 
     /// <summary>
-    /// Both animations share helpBool. The wait ends when the first callback fires, and the flag is
-    /// reset for the next caller.
+    /// Both animations share animationDone. The wait ends when the first callback fires, and the
+    /// flag is reset for the next caller.
     /// </summary>
     IEnumerator showPauseScreen()
     {
-        StartCoroutine(pauseButton.transform.GetChild(0).GetComponent<Animation>().Play("ClickBack", false, what => helpBool = true));
-        StartCoroutine(pauseScreenHolder.transform.GetChild(0).GetComponent<Animation>().Play(showPauseAnimation.name, false, what => helpBool = true));
+        StartCoroutine(pauseButton.transform.GetChild(0).GetComponent<Animation>().Play("ClickBack", false, what => animationDone = true));
+        StartCoroutine(pauseScreenHolder.transform.GetChild(0).GetComponent<Animation>().Play(showPauseAnimation.name, false, what => animationDone = true));
 
-        while (!helpBool)
+        while (!animationDone)
         {
             yield return null;
         }
-        helpBool = false;
+        animationDone = false;
     }
 
     /// <summary>
@@ -1010,14 +1005,14 @@ public class Manage : MonoBehaviour
 
     IEnumerator dropPauseScreen()
     {
-        StartCoroutine(pauseButton.transform.GetChild(0).GetComponent<Animation>().Play("ClickBack", false, what => helpBool = true));
-        StartCoroutine(pauseScreenHolder.transform.GetChild(0).GetComponent<Animation>().Play(dropPauseAnimation.name, false, what => helpBool = true));
+        StartCoroutine(pauseButton.transform.GetChild(0).GetComponent<Animation>().Play("ClickBack", false, what => animationDone = true));
+        StartCoroutine(pauseScreenHolder.transform.GetChild(0).GetComponent<Animation>().Play(dropPauseAnimation.name, false, what => animationDone = true));
 
-        while (!helpBool)
+        while (!animationDone)
         {
             yield return null;
         }
-        helpBool = false;
+        animationDone = false;
         // Time resumes only after the drop animation, which also ends continueCountdown. The
         // screen is hidden 0.75 s later in real time.
         Time.timeScale = 1f;
@@ -1033,14 +1028,14 @@ public class Manage : MonoBehaviour
     IEnumerator backToMenu()
     {
         StartCoroutine(GameObject.Find("Menu_Pause").GetComponent<Animation>().
-            Play("ClickMenu", false, what => helpBool = true));
-        StartCoroutine(pauseScreenHolder.transform.GetChild(0).GetComponent<Animation>().Play(dropPauseAnimation.name, false, what => helpBool = true));
+            Play("ClickMenu", false, what => animationDone = true));
+        StartCoroutine(pauseScreenHolder.transform.GetChild(0).GetComponent<Animation>().Play(dropPauseAnimation.name, false, what => animationDone = true));
 
-        while (!helpBool)
+        while (!animationDone)
         {
             yield return null;
         }
-        helpBool = false;
+        animationDone = false;
         GameObject.Find("LifeManager").transform.parent = null;
         // LoadLevel takes effect after this frame, so the timeScale reset below still runs.
         // Without it the next scene would start frozen.
@@ -1051,14 +1046,14 @@ public class Manage : MonoBehaviour
     IEnumerator restartLevel()
     {
         StartCoroutine(GameObject.Find("Restart_Pause").GetComponent<Animation>().
-            Play("ClickRestart", false, what => helpBool = true));
-        StartCoroutine(pauseScreenHolder.transform.GetChild(0).GetComponent<Animation>().Play(dropPauseAnimation.name, false, what => helpBool = true));
+            Play("ClickRestart", false, what => animationDone = true));
+        StartCoroutine(pauseScreenHolder.transform.GetChild(0).GetComponent<Animation>().Play(dropPauseAnimation.name, false, what => animationDone = true));
 
-        while (!helpBool)
+        while (!animationDone)
         {
             yield return null;
         }
-        helpBool = false;
+        animationDone = false;
         GameObject.Find("LifeManager").transform.parent = null;
         Application.LoadLevel("LoadingScene");
         Time.timeScale = 1f;
@@ -1067,17 +1062,17 @@ public class Manage : MonoBehaviour
     IEnumerator unPause()
     {
         StartCoroutine(GameObject.Find("Play_Pause").GetComponent<Animation>().
-            Play("ClickMenu", false, what => helpBool = true));
+            Play("ClickMenu", false, what => animationDone = true));
 
-        // dropPauseScreen also sets helpBool, so this wait can end on whichever animation finishes
-        // first.
+        // dropPauseScreen also sets animationDone, so this wait can end on whichever animation
+        // finishes first.
         StartCoroutine(dropPauseScreen());
 
-        while (!helpBool)
+        while (!animationDone)
         {
             yield return null;
         }
-        helpBool = false;
+        animationDone = false;
     }
 
     void showFailedScreen()
@@ -1219,16 +1214,16 @@ public class Manage : MonoBehaviour
             yield return null;
         }
 
-        GameObject a1 = GameObject.Find("HoleButtonsMenu_Win");
-        GameObject a2 = GameObject.Find("HoleButtonsNext_Win");
-        GameObject a3 = GameObject.Find("HoleButtonsRestart_Win");
+        GameObject menuButton = GameObject.Find("HoleButtonsMenu_Win");
+        GameObject nextButton = GameObject.Find("HoleButtonsNext_Win");
+        GameObject restartButton = GameObject.Find("HoleButtonsRestart_Win");
 
-        a1.transform.GetChild(0).GetComponent<SpriteRenderer>().color = Color.white;
-        a2.transform.GetChild(0).GetComponent<SpriteRenderer>().color = Color.white;
-        a3.transform.GetChild(0).GetComponent<SpriteRenderer>().color = Color.white;
-        a1.GetComponent<Collider>().enabled = true;
-        a2.GetComponent<Collider>().enabled = true;
-        a3.GetComponent<Collider>().enabled = true;
+        menuButton.transform.GetChild(0).GetComponent<SpriteRenderer>().color = Color.white;
+        nextButton.transform.GetChild(0).GetComponent<SpriteRenderer>().color = Color.white;
+        restartButton.transform.GetChild(0).GetComponent<SpriteRenderer>().color = Color.white;
+        menuButton.GetComponent<Collider>().enabled = true;
+        nextButton.GetComponent<Collider>().enabled = true;
+        restartButton.GetComponent<Collider>().enabled = true;
 
         StagesParser.saving = false;
         // After stage index 7, the like popup appears if either page is still not liked. Liked
@@ -1371,25 +1366,25 @@ public class Manage : MonoBehaviour
     /// Codes: 1 turns on the magnet, 2 turns on double coins, 3 raises the shield and -3 removes
     /// it. Any other value does nothing. Only the shield can be switched off here.
     /// </summary>
-    void ApplyPowerUp(int x)
+    void ApplyPowerUp(int powerUp)
     {
-        if(x == 1)
+        if(powerUp == 1)
         {
             // COIN MANGET
             coinMagnet.SetActive(true);
         }
-        else if(x == 2)
+        else if(powerUp == 2)
         {
             // DOUBLE COINS
             PowerUp_doubleCoins = true;
         }
-        else if(x == 3)
+        else if(powerUp == 3)
         {
             // SHIELD
             PowerUp_shield = true;
             shield.SetActive(true);
         }
-        else if(x == -3)
+        else if(powerUp == -3)
         {
             PowerUp_shield = false;
             shield.SetActive(false);

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 public class SwipeLevels : MonoBehaviour {
 
-	private const int SWIPE_TOLERANTION = 450; // a number of squared world units used to measure the swiping (movement of mouse or touch)
+	private const int SWIPE_TOLERANCE = 450; // a number of squared world units used to measure the swiping (movement of mouse or touch)
 
 	private GameObject clickedOnObj;
 
@@ -253,27 +253,27 @@ public class SwipeLevels : MonoBehaviour {
 					if(Input.GetMouseButtonUp(0)) {
 						
 						// We did not drag - simply tapped
-						if((tPos - mStartPos).sqrMagnitude < SWIPE_TOLERANTION) {
+						if((tPos - mStartPos).sqrMagnitude < SWIPE_TOLERANCE) {
 
 							if ((tPos - mStartPos).sqrMagnitude < MAGNITUDE_FACTOR) { // limiting magnitude squared vector from click release is necessary because after swiping, camera can be too fast, or too slow and the user can click on one of levels not wanting to
 								clickedOnObj = RaycastFunct(Input.mousePosition);
 
 								// parse integer from clicked object and check if object name is valid
-								int b;
-								if(clickedOnObj != null && !LifeManager_new.shopOpened && int.TryParse(clickedOnObj.name, out b)) {
+								int levelIndex;
+								if(clickedOnObj != null && !LifeManager_new.shopOpened && int.TryParse(clickedOnObj.name, out levelIndex)) {
 
 									// check if max index of worlds reached
-									if(b >= 0 && b <= 9 && currentValue != 0) {
+									if(levelIndex >= 0 && levelIndex <= 9 && currentValue != 0) {
 										currentValue = 0;
-									} else if(b >= 10 && b <= 19 && currentValue != 1) {
+									} else if(levelIndex >= 10 && levelIndex <= 19 && currentValue != 1) {
 										currentValue = 1;
-									} else if(((b >= 0 && b <= 9) && currentValue == 0) || ((b >= 10 && b <= 19) && currentValue == 1)) {
+									} else if(((levelIndex >= 0 && levelIndex <= 9) && currentValue == 0) || ((levelIndex >= 10 && levelIndex <= 19) && currentValue == 1)) {
 										
-										if(!StagesParser.SetsInGame[StagesParser.currSetIndex].IsLvlUnlocked(b)) {
+										if(!StagesParser.SetsInGame[StagesParser.currSetIndex].IsLvlUnlocked(levelIndex)) {
 											// clicked on locked level
 
 											// play animation when we click on a locked level
-											GameObject.Find(string.Empty + b).transform.GetChild(0).GetComponent<Animation>().Play("ClickCloseLevel");
+											GameObject.Find(string.Empty + levelIndex).transform.GetChild(0).GetComponent<Animation>().Play("ClickCloseLevel");
 											if(PlaySounds.soundOn) {
 												PlaySounds.Play_Button_LockedLevel_Click();
 											}
@@ -283,14 +283,14 @@ public class SwipeLevels : MonoBehaviour {
 											if(LifeManager_new.lifeLeft > 0) { // if he has any life left, he can start the game by clicking on already opened level
 											
 												// play animation when we click on an opened level
-												GameObject.Find(string.Empty + b).transform.GetChild(0).GetComponent<Animation>().Play("ClickOpenLevel");
+												GameObject.Find(string.Empty + levelIndex).transform.GetChild(0).GetComponent<Animation>().Play("ClickOpenLevel");
 												if(PlaySounds.soundOn) {
 													PlaySounds.Play_Button_OpenLevel();
 												}
 												
-												StagesParser.currStageIndex = b; // current stage in this set is known
+												StagesParser.currStageIndex = levelIndex; // current stage in this set is known
 												
-												StartCoroutine(PlayAndWaitForAnimation(GameObject.Find(string.Empty + b).transform.GetChild(0).GetComponent<Animation>(), true, 2));
+												StartCoroutine(PlayAndWaitForAnimation(GameObject.Find(string.Empty + levelIndex).transform.GetChild(0).GetComponent<Animation>(), true, 2));
 											} else { // otherwise, a popup will appear telling the user to wait or to buy new lives
 												GameObject.Find("LifeManager").SendMessage("NoMoreLives", true);
 												// Scene 4 is the only one where the native ad is

@@ -116,10 +116,10 @@ public class WorldManager : MonoBehaviour {
     /// Worlds are found by path, so each world root must be named by its index, and its background
     /// by index+1.
     /// </summary>
-    private void showHideWorldBgd(int worldInd, bool showWOrldBgd)
+    private void showHideWorldBgd(int worldInd, bool showWorldBgd)
     {
-        GameObject.Find(worldInd + "/HolderWorld/BoardWorld/HolderWorldsPictures/WorldBg" + (worldInd + 1)).SetActive(showWOrldBgd);
-        GameObject.Find(worldInd + "/HolderWorld/BoardWorld/HolderWorldsPictures/LockedWorld").SetActive(!showWOrldBgd);
+        GameObject.Find(worldInd + "/HolderWorld/BoardWorld/HolderWorldsPictures/WorldBg" + (worldInd + 1)).SetActive(showWorldBgd);
+        GameObject.Find(worldInd + "/HolderWorld/BoardWorld/HolderWorldsPictures/LockedWorld").SetActive(!showWorldBgd);
     }
 
     private void initWorlds()
@@ -144,8 +144,8 @@ public class WorldManager : MonoBehaviour {
                     GameObject.Find(i + "/HolderWorld/WorldStarsText").GetComponent<TextMesh>().text = StagesParser.SetsInGame[i].CurrentStarsInStage + "/" +
                         StagesParser.SetsInGame[i].TotalStarsInStage;
                     GameObject.Find(i + "/HolderWorld/BoardWorld/HolderWorldsPictures/LockedWorld/RequiredStarsHolder/RequiredStarsText").GetComponent<TextMesh>().text = starCounter.ToString();
-                    Color cc = GameObject.Find(i + "/HolderWorld/WorldStarsText").GetComponent<TextMesh>().color;
-                    GameObject.Find(i + "/HolderWorld/WorldStarsText").GetComponent<TextMesh>().color = new Color(cc.r, cc.g, cc.b, 0.5f);
+                    Color starsTextColor = GameObject.Find(i + "/HolderWorld/WorldStarsText").GetComponent<TextMesh>().color;
+                    GameObject.Find(i + "/HolderWorld/WorldStarsText").GetComponent<TextMesh>().color = new Color(starsTextColor.r, starsTextColor.g, starsTextColor.b, 0.5f);
                     GameObject.Find(i + "/HolderWorld/WorldLevelStar").GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0.5f);
                     StagesParser.unlockedWorlds[i] = false;
                 }
@@ -179,7 +179,7 @@ public class WorldManager : MonoBehaviour {
                 // Waits on the currently selected world's animation, not world i's, before playing
                 // the new-world effect.
                 Animation anim = obj[StagesParser.currSetIndex].GetChild(0).GetComponent<Animation>();
-                StartCoroutine(PlayAndWaitForAnimation1(anim, i, "NewWorld", false, -1));
+                StartCoroutine(PlayAndWaitForAnimation(anim, i, "NewWorld", false, -1));
             }
         }
        
@@ -203,7 +203,7 @@ public class WorldManager : MonoBehaviour {
         SwipeControl.lockControls = false;
     }
 
-    private IEnumerator PlayAndWaitForAnimation1(Animation animation, int objIndex, string animationToPlay,
+    private IEnumerator PlayAndWaitForAnimation(Animation animation, int objIndex, string animationToPlay,
         bool loadAnotherScene, int indexOfSceneToLoad)
     {
         // Yields at least two frames before checking, so an animation started this frame has time
